@@ -1,8 +1,6 @@
 namespace Kalkulator1
 {
-    using Kalkulator1.additionalClass;
 	using Kalkulator1.AdditionalClass;
-	using Kalkulator1.DocFactory;
 	using Kalkulator1.validation;
 	using System;
 	using System.Collections.Generic;

@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Xsl;
 using Kalkulator1.validation;
-using Kalkulator1.domains;
-using Kalkulator1.middleware;
 
 namespace Kalkulator1
 {
@@ -430,94 +428,7 @@ namespace Kalkulator1
                     string lastTextBox;
                     string typId = lastValidators[nom].getId();
                     int lastcount = lastValidators[nom].getFieldsCount();
-                    List<string[]> fields = new List<string[]>();
-                    for (int c = 0; c < lastcount; c++)
-                    {
-                        lastTextBox = lastValidators[nom].getNameField(c);
-
-                        // A name not found on the panel returns null from the indexer and is only
-                        // added if it is one of the named variables below.
-                        if (p.Controls[lastTextBox] != null)
-                        {
-                            fields.Add(new string[] { lastTextBox, p.Controls[lastTextBox].Text });
-                        }
-                        if (lastTextBox == "lwyb")
-                        {
-                            fields.Add(new string[] { lastTextBox, lwyb });
-                        }
-                        if (lastTextBox == "lwybA")
-                        {
-                            fields.Add(new string[] { lastTextBox, lwybA });
-                        }
-                        if (lastTextBox == "lwybB")
-                        {
-                            fields.Add(new string[] { lastTextBox, lwybB });
-                        }
-                        if (lastTextBox == "plusminus")
-                        {
-                            fields.Add(new string[] { lastTextBox, plusminus });
-                        }
-                        if (lastTextBox == "plus")
-                        {
-                            fields.Add(new string[] { lastTextBox, plus });
-                        }
-                        if (lastTextBox == "minus")
-                        {
-                            fields.Add(new string[] { lastTextBox, minus });
-                        }
-                        if (lastTextBox == "naklad")
-                        {
-                            string nakladValue = naklad.Replace("%", "");
-                            if (nakladValue.Length == 2)
-                            {
-                                try
-                                {
-                                    // Integer division: 100 / 3 gives 33, not 33.33, so naklad
-                                    // "3%" with lwyb 50 yields 50 * 33 = 1650. A value of "0" or
-                                    // "0%" throws DivideByZeroException, which is caught and shown
-                                    // here.
-                                    double naklad1 = 100 / Convert.ToInt32(nakladValue);
-                                    double naklad1wynik = Convert.ToDouble(lwyb) * Convert.ToDouble(naklad1);
-                                    fields.Add(new string[] { lastTextBox, (naklad1wynik).ToString() });
-                                }
-                                catch (Exception ex)
-                                {
-                                    System.Windows.Forms.MessageBox.Show("Komunikat błedu: ProtocolForm.lastValidation: " + ex.Message, "Uwaga");
-                                }
-                            }
-                            // A three-digit value such as "100%" matches neither branch, so
-                            // "naklad" adds no entry to fields and the validator sees one field
-                            // fewer than getFieldsCount reports.
-                            if (nakladValue.Length == 1)
-                            {
-                                // Unlike the two-digit branch, this one has no try block, so "0%"
-                                // or a non-numeric lwyb throws up to lastValidation's outer
-                                // handlers; only XmlException and NullReferenceException are
-                                // caught there, so a division by zero or a format error escapes
-                                // the method.
-                                double naklad1 = 100 / Convert.ToInt32(nakladValue);
-                                double naklad1wynik = Convert.ToDouble(lwyb) * Convert.ToDouble(naklad1);
-                                fields.Add(new string[] { lastTextBox, (naklad1wynik).ToString() });
-                            }
-                        }
-                        // "naklad%" passes the raw percentage without the sign, accepting one to
-                        // three characters; an empty or longer value adds no entry to fields.
-                        if (lastTextBox == "naklad%")
-                        {
-                            string nakladValue = naklad.Replace("%", "");
-                            if (nakladValue.Length > 0 && nakladValue.Length <= 3)
-                            {
-                                try
-                                {
-                                    fields.Add(new string[] { lastTextBox, nakladValue.ToString() });
-                                }
-                                catch (Exception ex)
-                                {
-                                    System.Windows.Forms.MessageBox.Show("Komunikat błedu: ProtocolForm.lastValidation: " + ex.Message, "Uwaga");
-                                }
-                            }
-                        }
-                    }
+                    List<string[]> fields = collectRuleFields(lastValidators[nom], p, false);
                     // Fields are passed in the order the validator lists them, with named
                     // variables (lwyb, plus, naklad and so on) mixed in by name; a field name
                     // matching both a panel control and a variable name is added twice.
@@ -773,6 +684,112 @@ namespace Kalkulator1
             {
                 MessageBox.Show("Podanno inny xml definicje wygladu", "Error");
             }
+        }
+
+        /// <summary>
+        /// Collects the fields rule v reads as name and value pairs: the controls of panel p it
+        /// names and the named variables (lwyb, lwybA, lwybB, plusminus, plus, minus, naklad,
+        /// naklad%). With quiet set, a failed naklad conversion shows no message.
+        /// </summary>
+        private List<string[]> collectRuleFields(ValidationPatern v, Panel p, bool quiet)
+        {
+            string lastTextBox;
+            int lastcount = v.getFieldsCount();
+            List<string[]> fields = new List<string[]>();
+            for (int c = 0; c < lastcount; c++)
+            {
+                lastTextBox = v.getNameField(c);
+
+                // A name not found on the panel returns null from the indexer and is only
+                // added if it is one of the named variables below.
+                if (p.Controls[lastTextBox] != null)
+                {
+                    fields.Add(new string[] { lastTextBox, p.Controls[lastTextBox].Text });
+                }
+                if (lastTextBox == "lwyb")
+                {
+                    fields.Add(new string[] { lastTextBox, lwyb });
+                }
+                if (lastTextBox == "lwybA")
+                {
+                    fields.Add(new string[] { lastTextBox, lwybA });
+                }
+                if (lastTextBox == "lwybB")
+                {
+                    fields.Add(new string[] { lastTextBox, lwybB });
+                }
+                if (lastTextBox == "plusminus")
+                {
+                    fields.Add(new string[] { lastTextBox, plusminus });
+                }
+                if (lastTextBox == "plus")
+                {
+                    fields.Add(new string[] { lastTextBox, plus });
+                }
+                if (lastTextBox == "minus")
+                {
+                    fields.Add(new string[] { lastTextBox, minus });
+                }
+                if (lastTextBox == "naklad")
+                {
+                    string nakladValue = naklad.Replace("%", "");
+                    if (nakladValue.Length == 2)
+                    {
+                        try
+                        {
+                            // Integer division: 100 / 3 gives 33, not 33.33, so naklad
+                            // "3%" with lwyb 50 yields 50 * 33 = 1650. A value of "0" or
+                            // "0%" throws DivideByZeroException, which is caught and shown
+                            // here.
+                            double naklad1 = 100 / Convert.ToInt32(nakladValue);
+                            double naklad1wynik = Convert.ToDouble(lwyb) * Convert.ToDouble(naklad1);
+                            fields.Add(new string[] { lastTextBox, (naklad1wynik).ToString() });
+                        }
+                        catch (Exception ex)
+                        {
+                            if (!quiet)
+                            {
+                                System.Windows.Forms.MessageBox.Show("Komunikat błedu: ProtocolForm.lastValidation: " + ex.Message, "Uwaga");
+                            }
+                        }
+                    }
+                    // A three-digit value such as "100%" matches neither branch, so
+                    // "naklad" adds no entry to fields and the validator sees one field
+                    // fewer than getFieldsCount reports.
+                    if (nakladValue.Length == 1)
+                    {
+                        // Unlike the two-digit branch, this one has no try block, so "0%"
+                        // or a non-numeric lwyb throws up to lastValidation's outer
+                        // handlers; only XmlException and NullReferenceException are
+                        // caught there, so a division by zero or a format error escapes
+                        // the method.
+                        double naklad1 = 100 / Convert.ToInt32(nakladValue);
+                        double naklad1wynik = Convert.ToDouble(lwyb) * Convert.ToDouble(naklad1);
+                        fields.Add(new string[] { lastTextBox, (naklad1wynik).ToString() });
+                    }
+                }
+                // "naklad%" passes the raw percentage without the sign, accepting one to
+                // three characters; an empty or longer value adds no entry to fields.
+                if (lastTextBox == "naklad%")
+                {
+                    string nakladValue = naklad.Replace("%", "");
+                    if (nakladValue.Length > 0 && nakladValue.Length <= 3)
+                    {
+                        try
+                        {
+                            fields.Add(new string[] { lastTextBox, nakladValue.ToString() });
+                        }
+                        catch (Exception ex)
+                        {
+                            if (!quiet)
+                            {
+                                System.Windows.Forms.MessageBox.Show("Komunikat błedu: ProtocolForm.lastValidation: " + ex.Message, "Uwaga");
+                            }
+                        }
+                    }
+                }
+            }
+            return fields;
         }
     }
 }

@@ -4,10 +4,7 @@ using System.Text.RegularExpressions;
 using System;
 using System.Windows.Forms;
 using System.Drawing.Printing;
-using Kalkulator1.utility;
 using Kalkulator1.AdditionalClass;
-using Gnostice.Documents;
-using Kalkulator1.insidePage;
 
 namespace Kalkulator1
 {

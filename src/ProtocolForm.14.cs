@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-using Gnostice.Documents;
-using Gnostice.Documents.Controls.WinForms;
                  
 using System.Security.Cryptography;
 using System.Drawing.Imaging;
@@ -16,7 +14,6 @@ using DocumentFormat.OpenXml.Packaging;
 
 using Wp = DocumentFormat.OpenXml.Wordprocessing;
                                            
-using Newtonsoft.Json;
 
 
 namespace Kalkulator1

@@ -6,11 +6,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Schema;
 using Kalkulator1.validation;
-using Gnostice.Documents;
-using Gnostice.Documents.Controls;
-using Gnostice.Documents.Controls.WinForms;
 using Kalkulator1.AdditionalClass;
-using Kalkulator1.PPPKikzID;
 
 namespace Kalkulator1
 {

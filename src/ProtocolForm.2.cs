@@ -13,40 +13,6 @@ namespace Kalkulator1
 {
     public partial class ProtocolForm : Form
     {
-        private XmlDocument protocolDefinition;
-        private XmlDocument candidates;
-        private XmlDocument committee;
-        private XmlDocument header;
-        private XmlDocument validateDefinition;
-
-        private string protocolDefinitionName;
-        private string candidatesName;
-        private string committeeName;
-        private string headerName;
-        private string validateDefinitionName;
-
-        private string xmlKandydaci;
-
-        private XmlDocument save;
-        private string savePath;
-        private Dictionary<string, string> candidatesRule;
-        private string version;
-        public String codeWarning = "";
-        public WaitPanel wait;
-
-        private ProtocolsList form;         // Referencja do okna na którym jest tabela protokołów
-        private String codeBarText;         // Tekst z kodu kreskowego
-        private String codeBarCode;         // Wartość z kodu kreskowego
-        private Panel protocolHeader;
-        private DataGridView personList;
-        private Panel Form1panel;
-        private Panel Form2panel;
-        private Panel SummationPanel;
-        private Panel raportPanel;
-        private string instJNS;
-        private string instId;
-        private string okregId;
-
         /// <summary>
         /// Writes the whole protocol as one XML string to savePath, overwriting the file. step
         /// selects the sections: 1, 2 and 3 save the entry panels cumulatively as drafts, 4 saves

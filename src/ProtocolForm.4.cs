@@ -409,14 +409,6 @@ namespace Kalkulator1
         }
 
         /// <summary>
-        /// A null text becomes an empty string, so an empty field is saved as an empty element.
-        /// </summary>
-        private static string escapeXml(string text)
-        {
-            return System.Security.SecurityElement.Escape(text ?? "");
-        }
-
-        /// <summary>
         /// Returns the step stored in the loaded save, or -1 when there is no step element. Text
         /// that is not a number makes Convert.ToInt32 throw.
         /// </summary>

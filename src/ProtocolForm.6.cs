@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Linq.Expressions;
 
 using System.Drawing.Drawing2D;
-using Newtonsoft.Json;
 
 namespace Kalkulator1
 {

@@ -7,14 +7,10 @@ using System.Xml;
 using System.Timers;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
-using Gnostice.Documents;
-using Gnostice.Documents.Controls.WinForms;
-using Zen.Barcode;
 using Kalkulator1.AdditionalClass;
 
 namespace Kalkulator1
 {
-    using Zen.Barcode;
 
     public partial class ProtocolForm : Form
     {
