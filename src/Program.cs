@@ -12,7 +12,7 @@ namespace Kalkulator1
         static void Main()
         {
             Application.EnableVisualStyles();
-            Application.Run(new Form());
+            Application.Run(new ProtocolsList());
         }
     }
 }

@@ -17,7 +17,8 @@ namespace Kalkulator1
         /// <summary>
         /// załadowanie składu komisji
         /// </summary>
-        private void getCommitee()
+        /// <param name="fromDefinition">true: the committee file even when the save holds a composition</param>
+        private void getCommitee(bool fromDefinition = false)
         {
             raportPanel.Visible = false;
             wait.setWaitPanel("Trwa ładowanie komisji", "Proszę czekać");
@@ -39,7 +40,7 @@ namespace Kalkulator1
 
                     // Only save states 0 and 4 take the committee from the save file. If the save
                     // has no /save/komisja_sklad node, the committee definition stays in use.
-                    if (isSave() == 0 || isSave() == 4)
+                    if ((isSave() == 0 || isSave() == 4) && !fromDefinition)
                     {
                         
                         pql = save.SelectSingleNode("/save/komisja_sklad");

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
@@ -170,7 +171,8 @@ namespace Kalkulator1
             }
             if (column == "remove" && !personList.Rows[e.RowIndex].IsNewRow)
             {
-                personList.Rows.RemoveAt(e.RowIndex);
+                // Deleted through the bound DataRowView, so the member leaves the DataTable too.
+                (personList.Rows[e.RowIndex].DataBoundItem as DataRowView).Delete();
                 for (int j = 0; j < personList.Rows.Count - 1; j++)
                 {
                     personList.Rows[j].Cells["lp"].Value = (j + 1).ToString();
@@ -227,7 +229,7 @@ namespace Kalkulator1
                 MessageBox.Show("Licencja jest nieaktywna lub nieprawidłowa.", "Uwaga");
                 return;
             }
-            signProtocol();
+            signCurrentProtocol();
         }
 
         /// <summary>
@@ -236,17 +238,23 @@ namespace Kalkulator1
         /// from generateSaves(0), the same XML that saves(0) then writes (codeBar, status and report
         /// are not summed), so the sum the print recomputes from the file matches.
         /// </summary>
-        private void signProtocol()
+        private void signCurrentProtocol()
         {
+            // signProtocol_Click disabled every tab but signing; this opens the way back to edit().
+            protocolForm1.Enabled = true;
+            protocolForm2.Enabled = true;
             string[] directory = savePath.Split('\\');
             codeBarText = directory[directory.Length - 1].Replace(".xml", "");
-            string xml = generateSaves(0);
-            if (xml == "")
+            XmlDocument signed = new XmlDocument();
+            try
             {
+                signed.LoadXml(generateSaves(0));
+            }
+            catch (XmlException)
+            {
+                // generateSaves has already shown why it failed; saves(0) would fail the same way.
                 return;
             }
-            XmlDocument signed = new XmlDocument();
-            signed.LoadXml(xml);
             string content = "";
             foreach (string section in new string[] { "header", "step", "form", "komisja_sklad", "hardWarningCode", "softError", "hardError", "hardWarning" })
             {
@@ -257,16 +265,9 @@ namespace Kalkulator1
                 }
             }
             codeBarCode = new ClassMd5().CreateMD5Hash(content);
-            bool signedSaved = saves(0);
-            if (signedSaved)
+            if (saves(0))
             {
                 currentStep = 0;
-            }
-            // signProtocol_Click disabled every tab but signing, so the way back to edit() opens.
-            protocolForm1.Enabled = true;
-            protocolForm2.Enabled = true;
-            if (signedSaved)
-            {
                 MessageBox.Show("Protokół został podpisany", "Podpis");
             }
         }

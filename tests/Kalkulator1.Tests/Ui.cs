@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Kalkulator1.Tests
+{
+    /// <summary>
+    /// Drives the program's own windows from a test: opens the sample protocol through
+    /// ProtocolsList (behind the licence check, with an OU string), answers message boxes and
+    /// reaches the form's members.
+    /// </summary>
+    static class Ui
+    {
+        public const string SaveName = "TEST2024-120101-1-RDA-1-1.xml";
+        public const string OU = "TEST2024-120101-P-1";
+        public static readonly string WorkPath = Path.GetTempPath() + "SOLLATEC";
+        public static string SavePath { get { return WorkPath + "/saves/" + SaveName; } }
+
+        /// <summary>Texts of the message boxes answered so far.</summary>
+        public static readonly List<string> Messages = new List<string>();
+        /// <summary>Answers for the next message boxes; OK once they run out.</summary>
+        public static readonly Queue<DialogResult> Replies = new Queue<DialogResult>();
+
+        private static Timer answering;
+
+        /// <summary>A fresh work folder and a list window that has made its folders.</summary>
+        public static ProtocolsList NewList(bool fresh = true)
+        {
+            if (fresh && Directory.Exists(WorkPath))
+                Directory.Delete(WorkPath, true);
+            Messages.Clear();
+            Replies.Clear();
+            if (answering == null)
+            {
+                answering = new Timer { Interval = 50 };
+                answering.Tick += (s, e) => answerMessage();
+                answering.Start();
+            }
+            return new ProtocolsList();
+        }
+
+        /// <summary>
+        /// Opens a protocol as the list does once a licence is chosen, runs body on the shown
+        /// form from its message loop, closes it and rethrows what body threw.
+        /// </summary>
+        public static void Open(Action<ProtocolForm> body, string ou = OU, bool fresh = true, string saveName = SaveName)
+        {
+            ProtocolsList list = NewList(fresh);
+            Exception failure = null;
+            bool shown = false;
+            When<ProtocolForm>(form =>
+            {
+                shown = true;
+                try { body(form); }
+                catch (Exception e) { failure = e; }
+                finally { form.Close(); }
+            });
+            list.openProtocol(saveName, ou, "");
+            list.Dispose();
+            if (failure != null)
+                throw new Exception("in the form: " + failure.Message, failure);
+            Assert.True(shown, "the form did not open: " + string.Join(" | ", Messages));
+        }
+
+        /// <summary>Runs act once a visible form of type T is open.</summary>
+        public static void When<T>(Action<T> act) where T : Form
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                timer.Dispose();
+                act(form);
+            };
+            timer.Start();
+        }
+
+        private static void answerMessage()
+        {
+            Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
+            if (box == null)
+                return;
+            Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+            box.DialogResult = Replies.Count > 0 ? Replies.Dequeue() : DialogResult.OK;
+        }
+
+        /// <summary>Lets the message loop run (message boxes get answered) for a while.</summary>
+        public static void Pump(int milliseconds = 200)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        public static T Find<T>(Control root, string name) where T : Control
+        {
+            return (T)root.Controls.Find(name, true).First();
+        }
+
+        public static object Call(object target, string method, params object[] args)
+        {
+            MethodInfo m = target.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
+                .First(x => x.Name == method && x.GetParameters().Length == args.Length);
+            try { return m.Invoke(target, args); }
+            catch (TargetInvocationException e) { throw e.InnerException; }
+        }
+
+        public static object Get(object target, string field)
+        {
+            return target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+        }
+    }
+}
