@@ -155,11 +155,12 @@ namespace Kalkulator1
 
                     try
                     {
-                        string saveDir = Path.GetFullPath(bcheck).TrimEnd('\\') + "\\";
+                        string saveDir = Path.GetFullPath(bcheck).TrimEnd('\\') + Path.DirectorySeparatorChar;
                         // Resolving both paths to full form before comparing stops a name built
                         // from header values, such as one containing "..\", from moving the
-                        // protocol out of the saves folder. The trailing backslash keeps a sibling
-                        // folder like "saves2" from passing the prefix check.
+                        // protocol out of the saves folder. The trailing separator, the one that
+                        // GetFullPath gives back ('/' under Mono), keeps a sibling folder like
+                        // "saves2" from passing the prefix check.
                         if (!Path.GetFullPath(savep + ".xml").StartsWith(saveDir, StringComparison.OrdinalIgnoreCase))
                         {
                             throw new ArgumentException("Nieprawidłowa nazwa pliku protokołu");

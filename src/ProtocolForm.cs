@@ -264,8 +264,8 @@ namespace Kalkulator1
             }
 
             form.wait.setWaitPanel("Trwa otwieranie formularza protokołu - wczytywanie danych", "Proszę czekać");
-            // Only malformed XML is caught, and the user is shown a message. The flags set so far
-            // still decide whether the form opens.
+            // Only malformed XML is caught: the user is shown a message and the file counts as
+            // not fetched, so the form closes below.
             try //prevent when xml exception
             {
                 this.header = new XmlDocument();
@@ -599,6 +599,7 @@ namespace Kalkulator1
             catch (XmlException e)
             {
                 MessageBox.Show("Nieprawidłowy XML: " + e.Message, "Błąd");
+                isKLK = false;
             }
 
             //checking certificate:

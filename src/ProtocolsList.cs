@@ -172,6 +172,8 @@ namespace Kalkulator1
             string election = part[0], jns = part[1], obw = part[2], inst = part[3], okr = part[5];
             XmlDocument header = new XmlDocument();
             header.Load(path + "\\electoralEampaign\\" + election + "-" + jns + ".xml");
+            // The form reloads the definitions of a moved save by bare file name, from the working directory.
+            Directory.SetCurrentDirectory(klkPath);
             ProtocolForm protocol = new ProtocolForm(this, header,
                 klkPath + "\\" + election + "-" + inst + ".xml",
                 klkPath + "\\" + election + "-" + inst + "-" + jns + "-" + okr + ".xml",
