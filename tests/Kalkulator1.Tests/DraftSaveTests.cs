@@ -1,0 +1,105 @@
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+
+namespace Kalkulator1.Tests
+{
+    public class DraftSaveTests
+    {
+        private static readonly string[] Happy = { "field_1_1", "100", "field_1_2", "80", "field_1_3", "5", "field_1_4", "75", "field_1_4a", "40",
+            "field_1_4b", "35", "field_1_7e", "5", "field_1_8", "80", "field_1_8a", "5", "field_1_9", "0",
+            "Kandydtat1_1", "30", "Kandydtat2_1", "10", "Kandydtat1_2", "20", "Kandydtat2_2", "15" };
+
+        /// <summary>Types the name/value pairs into the panel's boxes.</summary>
+        private static void fill(Panel panel, string[] nameValue)
+        {
+            for (int i = 0; i < nameValue.Length; i += 2)
+                panel.Controls[nameValue[i]].Text = nameValue[i + 1];
+        }
+
+        private static string saved(string xpath)
+        {
+            XmlDocument save = new XmlDocument();
+            save.Load(Ui.SavePath);
+            XmlNode node = save.SelectSingleNode(xpath);
+            return node == null ? null : node.InnerText;
+        }
+
+        [Fact]
+        public void StepTwoSaveReopensWithHeaderAndBothSteps()
+        {
+            Ui.Open(form =>
+            {
+                Button next = Ui.Find<Button>(form, "buttonNext");
+                Ui.Find<TextBox>(form, "siedziba").Text = "Sala 2";
+                fill(Ui.Find<Panel>(form, "Form1panel"), Happy);
+                next.PerformClick();
+                Panel step2 = Ui.Find<Panel>(form, "Form2panel");
+                fill(step2, Happy);
+                step2.Controls["field_1_1"].Text = "99";
+                // The second entry differs from the first, so Next stays on step 2 and saves it.
+                next.PerformClick();
+                Assert.Equal("2", saved("/save/step"));
+                Assert.Null(saved("/save/step3"));
+            });
+            Ui.Open(form =>
+            {
+                Assert.Equal("Sala 2", Ui.Find<TextBox>(form, "siedziba").Text);
+                Panel step1 = Ui.Find<Panel>(form, "Form1panel");
+                Assert.Equal("100", step1.Controls["field_1_1"].Text);
+                Assert.Equal("15", step1.Controls["Kandydtat2_2"].Text);
+                Ui.Find<Button>(form, "buttonNext").PerformClick();
+                Panel step2 = Ui.Find<Panel>(form, "Form2panel");
+                Assert.True(step2.Visible);
+                Assert.Equal("99", step2.Controls["field_1_1"].Text);
+                Assert.Equal("15", step2.Controls["Kandydtat2_2"].Text);
+            }, fresh: false);
+        }
+
+        [Fact]
+        public void StepFourSaveReopensSummationAndCommitteeWithWhoWasPresent()
+        {
+            Ui.Open(form =>
+            {
+                Button next = Ui.Find<Button>(form, "buttonNext");
+                fill(Ui.Find<Panel>(form, "Form1panel"), Happy);
+                next.PerformClick();
+                fill(Ui.Find<Panel>(form, "Form2panel"), Happy);
+                next.PerformClick();
+                Ui.Find<Panel>(form, "SummationPanel").Controls["field_3_14"].Text = "uwaga";
+                next.PerformClick();
+                DataGridView members = Ui.Find<DataGridView>(form, "personList");
+                members.Rows[0].Cells["action3"].Value = true;
+                members.Rows[1].Cells["action3"].Value = true;
+                next.PerformClick();
+                Assert.Equal("4", saved("/save/step"));
+            });
+            Ui.Open(form =>
+            {
+                Button next = Ui.Find<Button>(form, "buttonNext");
+                Assert.Equal("100", Ui.Find<Panel>(form, "Form1panel").Controls["field_1_1"].Text);
+                next.PerformClick();
+                next.PerformClick();
+                Assert.Equal("uwaga", Ui.Find<Panel>(form, "SummationPanel").Controls["field_3_14"].Text);
+                next.PerformClick();
+                DataGridView members = Ui.Find<DataGridView>(form, "personList");
+                Assert.Equal(true, members.Rows[1].Cells["action3"].Value);
+                Assert.Equal(false, members.Rows[2].Cells["action3"].Value);
+            }, fresh: false);
+        }
+
+        [Fact]
+        public void MenuSaveWritesTheCurrentStepAndSaysSo()
+        {
+            Ui.Open(form =>
+            {
+                fill(Ui.Find<Panel>(form, "Form1panel"), Happy);
+                ((ToolStripMenuItem)Ui.Get(form, "plikiToolStripMenuItem")).PerformClick();
+                Assert.Contains("Protokół został zapisany", Ui.Messages);
+                Assert.Equal("1", saved("/save/step"));
+                Assert.Equal("100", saved("/save/step1/field_1_1"));
+                Assert.Equal("roboczy", saved("/save/status"));
+            });
+        }
+    }
+}
