@@ -249,6 +249,8 @@ namespace Kalkulator1
 			committeePanel.Visible = false;
 			SummationPanel.Visible = false;
             signPanel.Visible = true;
+            // Placed under the header as the committee page is, since the header grows with its fields.
+            signPanel.Location = new Point(0, protocolHeader.Size.Height + protocolHeader.Location.Y);
 
 			setFirstFocus();
 			buttonNext.Visible = false;

@@ -50,6 +50,7 @@ namespace Kalkulator1.Tests
             {
                 toSignPage(form);
                 Panel sign = Ui.Find<Panel>(form, "signPanel");
+                Assert.True(sign.Top >= Ui.Find<Panel>(form, "protocolHeader").Bottom, "the header covers the sign page");
                 Assert.Contains(sign.Controls.OfType<Label>(), l => l.Text == "Wybierz licencję, którą chcesz podpisać protokół");
                 DataGridView licences = Ui.Find<DataGridView>(form, "LicencesTable");
                 Assert.True(licences.Visible);
