@@ -560,13 +560,16 @@ namespace Kalkulator1
         /// This maps a control to its form step by the name of its parent panel and returns the
         /// step as a string. The result is "-1" when no panel matches. Later checks win, although
         /// the names are distinct. A control named raportPanel is recognised by its own name, not
-        /// by its parent's.
+        /// by its parent's. A control already removed from its panel (validated as it loses the
+        /// focus while its panel is cleared) also gives "-1".
         /// </summary>
         private string stepControl(object sender)
         {
             int a = -1;
             //sprawdzenie w ktorym miejscu jest kontrolka, rozpoznawanie za pomoca paneli
             Control c = (sender as Control);
+            if (c.Parent == null)
+                return a.ToString();
             if (c.Parent.Name == "Form1panel")
                 a = 1;
             if (c.Parent.Name == "Form2panel")
