@@ -247,8 +247,8 @@ namespace Kalkulator1
                                     {
                                         
                                         // false means any existing file with this exact name is
-                                        // overwritten.
-                                        StreamWriter sw = new StreamWriter(name, false);
+                                        // overwritten. Saves end in ".xml", as the list opens them.
+                                        StreamWriter sw = new StreamWriter(name + ".xml", false);
                                         sw.Write(output);
                                         sw.Close();
 
