@@ -481,11 +481,11 @@ namespace Kalkulator1
             string md5 = "";
             // currentStep 0 is the signed state; the network export below refuses it for that
             // reason. A signed or sent protocol is not saved again, so its content and checksum
-            // stay fixed.
+            // stay fixed; one never saved (no status yet) is saved first, so there is a file to reload.
             if (currentStep != 0)
             {  
                 XmlNode xmlc = save.SelectSingleNode("/save/status");
-                if (xmlc != null && xmlc.InnerText != "podpisany" && xmlc.InnerText != "wysłany")
+                if (xmlc == null || (xmlc.InnerText != "podpisany" && xmlc.InnerText != "wysłany"))
                 {
                     saves(currentStep);
                 }
