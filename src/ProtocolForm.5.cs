@@ -924,6 +924,9 @@ namespace Kalkulator1
                                                     // subtracted. This position relies on left having
                                                     // already been advanced past the label.
                                                     button.Location = new Point(left + (currentWidthItem - label.Size.Width - 95), top);
+                                                    // The 95 belongs to this column too, so the advance
+                                                    // below ends at the column's right edge.
+                                                    left += 95;
                                                     protocolHeader.Controls.Add(textbox);
                                                     protocolHeader.Controls.Add(button);
                                                     // headerField receives the button name, not the
