@@ -6,17 +6,6 @@ namespace Kalkulator1.Tests
 {
     public class DraftSaveTests
     {
-        private static readonly string[] Happy = { "field_1_1", "100", "field_1_2", "80", "field_1_3", "5", "field_1_4", "75", "field_1_4a", "40",
-            "field_1_4b", "35", "field_1_7e", "5", "field_1_8", "80", "field_1_8a", "5", "field_1_9", "0",
-            "Kandydtat1_1", "30", "Kandydtat2_1", "10", "Kandydtat1_2", "20", "Kandydtat2_2", "15" };
-
-        /// <summary>Types the name/value pairs into the panel's boxes.</summary>
-        private static void fill(Panel panel, string[] nameValue)
-        {
-            for (int i = 0; i < nameValue.Length; i += 2)
-                panel.Controls[nameValue[i]].Text = nameValue[i + 1];
-        }
-
         private static string saved(string xpath)
         {
             XmlDocument save = new XmlDocument();
@@ -32,11 +21,9 @@ namespace Kalkulator1.Tests
             {
                 Button next = Ui.Find<Button>(form, "buttonNext");
                 Ui.Find<TextBox>(form, "siedziba").Text = "Sala 2";
-                fill(Ui.Find<Panel>(form, "Form1panel"), Happy);
+                Ui.Fill(form, "Form1panel");
                 next.PerformClick();
-                Panel step2 = Ui.Find<Panel>(form, "Form2panel");
-                fill(step2, Happy);
-                step2.Controls["field_1_1"].Text = "99";
+                Ui.Fill(form, "Form2panel", "field_1_1", "99");
                 // The second entry differs from the first, so Next stays on step 2 and saves it.
                 next.PerformClick();
                 Assert.Equal("2", saved("/save/step"));
@@ -62,9 +49,9 @@ namespace Kalkulator1.Tests
             Ui.Open(form =>
             {
                 Button next = Ui.Find<Button>(form, "buttonNext");
-                fill(Ui.Find<Panel>(form, "Form1panel"), Happy);
+                Ui.Fill(form, "Form1panel");
                 next.PerformClick();
-                fill(Ui.Find<Panel>(form, "Form2panel"), Happy);
+                Ui.Fill(form, "Form2panel");
                 next.PerformClick();
                 Ui.Find<Panel>(form, "SummationPanel").Controls["field_3_14"].Text = "uwaga";
                 next.PerformClick();
@@ -93,7 +80,7 @@ namespace Kalkulator1.Tests
         {
             Ui.Open(form =>
             {
-                fill(Ui.Find<Panel>(form, "Form1panel"), Happy);
+                Ui.Fill(form, "Form1panel");
                 ((ToolStripMenuItem)Ui.Get(form, "plikiToolStripMenuItem")).PerformClick();
                 Assert.Contains("Protokół został zapisany", Ui.Messages);
                 Assert.Equal("1", saved("/save/step"));

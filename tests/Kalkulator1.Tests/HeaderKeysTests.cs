@@ -26,12 +26,12 @@ namespace Kalkulator1.Tests
                 Assert.True(field.Enabled);
                 edit.PerformClick();
                 Assert.False(field.Enabled);
-                PrintTests.enter(form, "Form1panel");
-                PrintTests.next(form);
+                Ui.Fill(form, "Form1panel");
+                Ui.Next(form);
                 edit.PerformClick();
                 Assert.True(field.Enabled);
-                PrintTests.enter(form, "Form2panel");
-                PrintTests.next(form);
+                Ui.Fill(form, "Form2panel");
+                Ui.Next(form);
                 Assert.True(3 == (int)Ui.Get(form, "currentStep"), string.Join(" | ", Ui.Messages));
                 Assert.False(field.Enabled || edit.Enabled || date.Enabled);
                 Ui.Replies.Enqueue(DialogResult.Yes);
@@ -60,9 +60,9 @@ namespace Kalkulator1.Tests
                 key(form, Keys.Down);
                 Assert.Same(step1.Controls["field_1_2"], form.ActiveControl);
 
-                PrintTests.enter(form, "Form1panel");
-                PrintTests.next(form);
-                PrintTests.enter(form, "Form2panel");
+                Ui.Fill(form, "Form1panel");
+                Ui.Next(form);
+                Ui.Fill(form, "Form2panel");
                 Panel step2 = Ui.Find<Panel>(form, "Form2panel");
                 form.ActiveControl = step2.Controls["field_1_2"];
                 key(form, Keys.Down);

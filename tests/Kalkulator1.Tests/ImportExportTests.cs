@@ -10,17 +10,6 @@ namespace Kalkulator1.Tests
     {
         private static readonly string Folder = Path.GetTempPath() + "w8-import-export/";
 
-        /// <summary>Fills step 1 with the sample's happy values.</summary>
-        private static void fill(ProtocolForm form)
-        {
-            string[] values = { "field_1_1", "100", "field_1_2", "80", "field_1_3", "5", "field_1_4", "75", "field_1_4a", "40", "field_1_4b", "35",
-                "field_1_7e", "5", "field_1_8", "80", "field_1_8a", "5", "field_1_9", "0",
-                "Kandydtat1_1", "30", "Kandydtat2_1", "10", "Kandydtat1_2", "20", "Kandydtat2_2", "15" };
-            Panel step1 = Ui.Find<Panel>(form, "Form1panel");
-            for (int i = 0; i < values.Length; i += 2)
-                step1.Controls[values[i]].Text = values[i + 1];
-        }
-
         /// <summary>
         /// Answers the next file dialog (Mono's managed dialog form) with fileName, or cancels it
         /// when fileName is null.
@@ -66,7 +55,7 @@ namespace Kalkulator1.Tests
         {
             Ui.Open(form =>
             {
-                fill(form);
+                Ui.Fill(form, "Form1panel");
                 Ui.Find<Button>(form, "buttonNext").PerformClick();
                 Panel step2 = Ui.Find<Panel>(form, "Form2panel");
                 Assert.True(step2.Visible && step2.Controls.Count > 0);

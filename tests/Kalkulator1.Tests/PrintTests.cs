@@ -22,21 +22,6 @@ namespace Kalkulator1.Tests
             }
         }
 
-        /// <summary>Enters the happy values in the fields of a step's panel.</summary>
-        internal static void enter(ProtocolForm form, string panel)
-        {
-            string[] values = { "field_1_1", "100", "field_1_2", "80", "field_1_3", "5", "field_1_4", "75", "field_1_4a", "40", "field_1_4b", "35",
-                "field_1_7e", "5", "field_1_8", "80", "field_1_8a", "5", "field_1_9", "0", "Kandydtat1_1", "30", "Kandydtat2_1", "10", "Kandydtat1_2", "20", "Kandydtat2_2", "15" };
-            Panel step = Ui.Find<Panel>(form, panel);
-            for (int i = 0; i < values.Length; i += 2)
-                step.Controls[values[i]].Text = values[i + 1];
-        }
-
-        internal static void next(ProtocolForm form)
-        {
-            Ui.Find<Button>(form, "buttonNext").PerformClick();
-        }
-
         [Fact]
         public void DraftPrintPutsHeaderAndValuesInPlaceOfEveryPlaceholder()
         {
@@ -61,11 +46,11 @@ namespace Kalkulator1.Tests
         {
             Ui.Open(form =>
             {
-                enter(form, "Form1panel");
-                next(form);
-                enter(form, "Form2panel");
-                next(form);
-                next(form);
+                Ui.Fill(form, "Form1panel");
+                Ui.Next(form);
+                Ui.Fill(form, "Form2panel");
+                Ui.Next(form);
+                Ui.Next(form);
                 Ui.Call(form, "signCurrentProtocol");
                 Assert.True(0 == (int)Ui.Get(form, "currentStep"), string.Join(" | ", Ui.Messages));
                 string sum = (string)Ui.Get(form, "codeBarCode");

@@ -14,18 +14,13 @@ namespace Kalkulator1.Tests
     /// </summary>
     public class SignTests
     {
-        private static readonly string[] happy = { "field_1_1", "100", "field_1_2", "80", "field_1_3", "5", "field_1_4", "75", "field_1_4a", "40", "field_1_4b", "35",
-            "field_1_7e", "5", "field_1_8", "80", "field_1_8a", "5", "field_1_9", "0", "Kandydtat1_1", "30", "Kandydtat2_1", "10", "Kandydtat1_2", "20", "Kandydtat2_2", "15" };
-
         /// <summary>Walks the sample to the sign page: happy values in steps 1 and 2, every member present.</summary>
         private static void toSignPage(ProtocolForm form)
         {
             Button next = Ui.Find<Button>(form, "buttonNext");
             foreach (string panel in new[] { "Form1panel", "Form2panel" })
             {
-                Panel step = Ui.Find<Panel>(form, panel);
-                for (int i = 0; i < happy.Length; i += 2)
-                    step.Controls[happy[i]].Text = happy[i + 1];
+                Ui.Fill(form, panel);
                 next.PerformClick();
             }
             next.PerformClick();
@@ -34,13 +29,6 @@ namespace Kalkulator1.Tests
                 members.Rows[r].Cells["action3"].Value = true;
             next.PerformClick();
             Assert.True(Ui.Find<Panel>(form, "signPanel").Visible, string.Join(" | ", Ui.Messages));
-        }
-
-        private static XmlDocument saved()
-        {
-            XmlDocument save = new XmlDocument();
-            save.Load(Ui.SavePath);
-            return save;
         }
 
         [Fact]
@@ -69,7 +57,7 @@ namespace Kalkulator1.Tests
                 Assert.Equal(0, Ui.Get(form, "currentStep"));
                 Assert.Equal("Protokół został podpisany", Ui.Messages.Last());
 
-                XmlDocument save = saved();
+                XmlDocument save = Ui.Saved();
                 Assert.Equal("podpisany", save.SelectSingleNode("/save/status").InnerText);
                 Assert.Equal("0", save.SelectSingleNode("/save/step").InnerText);
                 Assert.Equal("TEST2024-120101-1-RDA-1-1", save.SelectSingleNode("/save/codeBar/id").InnerText);
@@ -98,7 +86,7 @@ namespace Kalkulator1.Tests
                 Assert.StartsWith("Protokół nie można nadpisać", Ui.Messages.Last());
                 ((ToolStripMenuItem)Ui.Get(form, "eksportujZSieciToolStripMenuItem")).PerformClick();
                 Assert.StartsWith("Nie można wyeksportować podpisanego protokołu", Ui.Messages.Last());
-                Assert.Equal("podpisany", saved().SelectSingleNode("/save/status").InnerText);
+                Assert.Equal("podpisany", Ui.Saved().SelectSingleNode("/save/status").InnerText);
 
                 Button step1 = Ui.Find<Button>(form, "protocolForm1");
                 Ui.Replies.Enqueue(DialogResult.No);
@@ -137,7 +125,7 @@ namespace Kalkulator1.Tests
                 Ui.Call(licences, "OnCellClick", new DataGridViewCellEventArgs(licences.Columns["action"].Index, 0));
                 Assert.Equal(new[] { "Licencja jest nieaktywna lub nieprawidłowa." }, Ui.Messages);
                 Assert.Equal(4, Ui.Get(form, "currentStep"));
-                Assert.Equal("roboczy", saved().SelectSingleNode("/save/status").InnerText);
+                Assert.Equal("roboczy", Ui.Saved().SelectSingleNode("/save/status").InnerText);
             });
         }
     }

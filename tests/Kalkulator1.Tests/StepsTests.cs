@@ -12,35 +12,18 @@ namespace Kalkulator1.Tests
     /// </summary>
     public class StepsTests
     {
-        private static readonly string[] happy =
-        {
-            "field_1_1", "100", "field_1_2", "80", "field_1_3", "5", "field_1_4", "75", "field_1_4a", "40", "field_1_4b", "35",
-            "field_1_7e", "5", "field_1_8", "80", "field_1_8a", "5", "field_1_9", "0",
-            "Kandydtat1_1", "30", "Kandydtat2_1", "10", "Kandydtat1_2", "20", "Kandydtat2_2", "15"
-        };
-
-        /// <summary>Fills a step panel with the happy values, then the changes (name, value, ...).</summary>
-        private static Panel fill(Form form, string panel, params string[] changes)
-        {
-            Panel p = Ui.Find<Panel>(form, panel);
-            string[] all = happy.Concat(changes).ToArray();
-            for (int i = 0; i < all.Length; i += 2)
-                p.Controls[all[i]].Text = all[i + 1];
-            return p;
-        }
-
         private static void next(Form form)
         {
-            Ui.Find<Button>(form, "buttonNext").PerformClick();
+            Ui.Next(form);
             Ui.Pump(50);
         }
 
         /// <summary>Steps 1 and 2 with the same values, Next on each.</summary>
         private static void toSummation(Form form, params string[] changes)
         {
-            fill(form, "Form1panel", changes);
+            Ui.Fill(form, "Form1panel", changes);
             next(form);
-            fill(form, "Form2panel", changes);
+            Ui.Fill(form, "Form2panel", changes);
             next(form);
             Assert.True(Ui.Find<Panel>(form, "SummationPanel").Visible, string.Join(" | ", texts(form, "errorPanel")));
         }
@@ -66,12 +49,12 @@ namespace Kalkulator1.Tests
             Ui.Open(form =>
             {
                 Assert.Equal("120101", Ui.Find<Control>(form, "jns_kod").Text);
-                fill(form, "Form1panel");
+                Ui.Fill(form, "Form1panel");
                 next(form);
                 Panel step2 = Ui.Find<Panel>(form, "Form2panel");
                 Assert.True(step2.Visible && !Ui.Find<Panel>(form, "Form1panel").Visible);
                 Assert.Equal(2, Ui.Get(form, "currentStep"));
-                fill(form, "Form2panel");
+                Ui.Fill(form, "Form2panel");
                 next(form);
                 Panel sum = Ui.Find<Panel>(form, "SummationPanel");
                 Assert.True(sum.Visible && !step2.Visible);
@@ -80,10 +63,10 @@ namespace Kalkulator1.Tests
                 Assert.Empty(errors(form));
                 Assert.False(Ui.Find<Panel>(form, "errorPanel").Visible);
                 Assert.False(Ui.Find<Panel>(form, "raportPanel").Visible);
-                for (int i = 0; i < happy.Length; i += 2)
+                for (int i = 0; i < Ui.Happy.Length; i += 2)
                 {
-                    Assert.Equal(happy[i + 1], sum.Controls[happy[i]].Text);
-                    Assert.False(sum.Controls[happy[i]].Enabled);
+                    Assert.Equal(Ui.Happy[i + 1], sum.Controls[Ui.Happy[i]].Text);
+                    Assert.False(sum.Controls[Ui.Happy[i]].Enabled);
                 }
                 foreach (string note in new[] { "field_3_14", "field_3_15", "field_3_16" })
                     Assert.Equal("brak uwag", sum.Controls[note].Text);
@@ -100,7 +83,7 @@ namespace Kalkulator1.Tests
         {
             Ui.Open(form =>
             {
-                Panel step1 = fill(form, "Form1panel", field, value);
+                Panel step1 = Ui.Fill(form, "Form1panel", field, value);
                 next(form);
                 Assert.True(step1.Visible);
                 Assert.False(Ui.Find<Panel>(form, "Form2panel").Visible);
@@ -110,7 +93,7 @@ namespace Kalkulator1.Tests
                 Assert.Equal(new[] { "Błędy (Krok 1)", message }, listed.Skip(listed.IndexOf("Błędy (Krok 1)")).Take(2));
                 Assert.Contains(message, tooltip(form, step1.Controls[field]));
 
-                fill(form, "Form1panel");
+                Ui.Fill(form, "Form1panel");
                 next(form);
                 Assert.True(Ui.Find<Panel>(form, "Form2panel").Visible);
                 Assert.Empty(errors(form));
@@ -124,7 +107,7 @@ namespace Kalkulator1.Tests
             {
                 // W03 (miekki): 3 > 4; W02 (twarde_ostrzezenie): the candidates sum to 76, not 75.
                 string[] broken = { "field_1_3", "76", "Kandydtat1_1", "31" };
-                Panel step1 = fill(form, "Form1panel", broken);
+                Panel step1 = Ui.Fill(form, "Form1panel", broken);
                 next(form);
                 Assert.True(Ui.Find<Panel>(form, "Form2panel").Visible);
                 Assert.Contains("Liczba głosów nieważnych (pkt 3) jest większa od liczby głosów ważnych (pkt 4).", texts(form, "warningPanel"));
@@ -133,7 +116,7 @@ namespace Kalkulator1.Tests
                 Assert.Contains("Ostrzeżenia blokujące wydruk (Krok 1)", texts(form, "errorWarningPanel"));
                 Assert.Contains("pkt 3", tooltip(form, step1.Controls["field_1_3"]));
 
-                fill(form, "Form2panel", broken);
+                Ui.Fill(form, "Form2panel", broken);
                 next(form);
                 Panel sum = Ui.Find<Panel>(form, "SummationPanel");
                 Assert.True(sum.Visible);
@@ -156,7 +139,7 @@ namespace Kalkulator1.Tests
         {
             Ui.Open(form =>
             {
-                Panel step1 = fill(form, "Form1panel");
+                Panel step1 = Ui.Fill(form, "Form1panel");
                 // A field the definition disables carries step 1's value.
                 step1.Controls["field_1_9"].Enabled = false;
                 next(form);
@@ -169,7 +152,7 @@ namespace Kalkulator1.Tests
                 Assert.True(step2.Controls["field_1_1"].TabIndex > step2.Controls["field_1_2"].TabIndex);
                 Assert.True(step2.Controls["field_1_2"].TabIndex > step2.Controls["Kandydtat2_2"].TabIndex);
 
-                fill(form, "Form2panel", "field_1_8", "81");
+                Ui.Fill(form, "Form2panel", "field_1_8", "81");
                 next(form);
                 Assert.True(step2.Visible);
                 Assert.Equal(new[] { "field_1_8" }, errors(form).Keys);

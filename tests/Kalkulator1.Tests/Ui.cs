@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -28,6 +29,37 @@ namespace Kalkulator1.Tests
         public static readonly Queue<DialogResult> Replies = new Queue<DialogResult>();
 
         private static Timer answering;
+
+        /// <summary>The sample's values (name, value, ...) that keep every rule and note.</summary>
+        public static readonly string[] Happy =
+        {
+            "field_1_1", "100", "field_1_2", "80", "field_1_3", "5", "field_1_4", "75", "field_1_4a", "40", "field_1_4b", "35",
+            "field_1_7e", "5", "field_1_8", "80", "field_1_8a", "5", "field_1_9", "0",
+            "Kandydtat1_1", "30", "Kandydtat2_1", "10", "Kandydtat1_2", "20", "Kandydtat2_2", "15"
+        };
+
+        /// <summary>Types the happy values, then the changes (name, value, ...), into a step's panel.</summary>
+        public static Panel Fill(Form form, string panel, params string[] changes)
+        {
+            Panel p = Find<Panel>(form, panel);
+            string[] all = Happy.Concat(changes).ToArray();
+            for (int i = 0; i < all.Length; i += 2)
+                p.Controls[all[i]].Text = all[i + 1];
+            return p;
+        }
+
+        public static void Next(Form form)
+        {
+            Find<Button>(form, "buttonNext").PerformClick();
+        }
+
+        /// <summary>The sample's save file as it is on disk.</summary>
+        public static XmlDocument Saved()
+        {
+            XmlDocument save = new XmlDocument();
+            save.Load(SavePath);
+            return save;
+        }
 
         /// <summary>A fresh work folder and a list window that has made its folders.</summary>
         public static ProtocolsList NewList(bool fresh = true)
