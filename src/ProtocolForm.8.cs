@@ -162,11 +162,19 @@ namespace Kalkulator1
 
 
 
-                    // The grid is bound to an empty table first and then to the member table. This
-                    // forces a full rebind even when the method runs again on the same grid.
-                    DataTable dt = new DataTable();
-                    personList.DataSource = dt;
-                    personList.DataSource = listaCzlonkow;
+                    // The members are copied into unbound rows, since Mono's grid cannot take a
+                    // row typed into the new-entry row of a grid bound to a DataTable. Columns
+                    // left from an earlier call are kept, the rows are replaced.
+                    personList.Rows.Clear();
+                    foreach (DataColumn column in listaCzlonkow.Columns)
+                    {
+                        if (personList.Columns[column.ColumnName] == null)
+                            personList.Columns.Add(column.ColumnName, column.ColumnName);
+                    }
+                    foreach (DataRow member in listaCzlonkow.Rows)
+                    {
+                        personList.Rows.Add(member.ItemArray);
+                    }
 
                     #region poprawienie zachowanie pustej odkrytej komorki 
                     // The refresh straight after binding fixes how an empty, newly revealed cell

@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
@@ -171,8 +170,7 @@ namespace Kalkulator1
             }
             if (column == "remove" && !personList.Rows[e.RowIndex].IsNewRow)
             {
-                // Deleted through the bound DataRowView, so the member leaves the DataTable too.
-                (personList.Rows[e.RowIndex].DataBoundItem as DataRowView).Delete();
+                personList.Rows.RemoveAt(e.RowIndex);
                 for (int j = 0; j < personList.Rows.Count - 1; j++)
                 {
                     personList.Rows[j].Cells["lp"].Value = (j + 1).ToString();
