@@ -214,20 +214,9 @@ namespace Kalkulator1.Tests
         /// <summary>Fills steps 1 and 2 with the happy values (Kandydtat1_1 given) and goes on to the summation.</summary>
         private static void toSummation(ProtocolForm form, int kandydat11 = 30)
         {
-            string[][] values =
-            {
-                new[] { "field_1_1", "100" }, new[] { "field_1_2", "80" }, new[] { "field_1_3", "5" }, new[] { "field_1_4", "75" },
-                new[] { "field_1_4a", "40" }, new[] { "field_1_4b", "35" }, new[] { "field_1_7e", "5" }, new[] { "field_1_8", "80" },
-                new[] { "field_1_8a", "5" }, new[] { "field_1_9", "0" }, new[] { "Kandydtat1_1", kandydat11.ToString() },
-                new[] { "Kandydtat2_1", "10" }, new[] { "Kandydtat1_2", "20" }, new[] { "Kandydtat2_2", "15" }
-            };
             foreach (string panel in new[] { "Form1panel", "Form2panel" })
             {
-                Panel p = Ui.Find<Panel>(form, panel);
-                foreach (string[] v in values)
-                {
-                    p.Controls[v[0]].Text = v[1];
-                }
+                Ui.Fill(form, panel, "Kandydtat1_1", kandydat11.ToString());
                 next(form);
             }
             Assert.True(Ui.Find<Panel>(form, "SummationPanel").Visible, string.Join(" | ", Ui.Messages));
