@@ -657,6 +657,9 @@ namespace Kalkulator1
 
                     
                     int extraReset = -1;
+                    // As in the file import, the fetched file is loaded first, so its step decides
+                    // the reset.
+                    save.Load(savePath);
                     extraReset = isSave();
 
 
@@ -665,7 +668,9 @@ namespace Kalkulator1
                     {
                         // Unlike the file import, here raportPanel is cleared only for a reset
                         // deeper than level 1.
-                        save.Load(savePath);
+                        // Mono validates a removed active field after it has left its panel, where
+                        // stepControl has no parent to read, so the focus leaves the panels first.
+                        ActiveControl = buttonNext;
                         protocolHeader.Controls.Clear();
                         getHeader();
                         Form1panel.Controls.Clear();
