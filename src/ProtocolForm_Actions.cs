@@ -668,9 +668,6 @@ namespace Kalkulator1
                     {
                         // Unlike the file import, here raportPanel is cleared only for a reset
                         // deeper than level 1.
-                        // Mono validates a removed active field after it has left its panel, where
-                        // stepControl has no parent to read, so the focus leaves the panels first.
-                        ActiveControl = buttonNext;
                         protocolHeader.Controls.Clear();
                         getHeader();
                         Form1panel.Controls.Clear();
