@@ -14,15 +14,6 @@ namespace Kalkulator1.Tests
     {
         private const string Address = "http://127.0.0.1:18765/";
 
-        private static void fill(Panel step1)
-        {
-            string[] values = { "field_1_1", "100", "field_1_2", "80", "field_1_3", "5", "field_1_4", "75", "field_1_4a", "40",
-                "field_1_4b", "35", "field_1_7e", "5", "field_1_8", "80", "field_1_8a", "5", "field_1_9", "0",
-                "Kandydtat1_1", "30", "Kandydtat2_1", "10", "Kandydtat1_2", "20", "Kandydtat2_2", "15" };
-            for (int i = 0; i < values.Length; i += 2)
-                step1.Controls[values[i]].Text = values[i + 1];
-        }
-
         /// <summary>Clicks the menu item; the dialog it opens gets address, then button, then cancel if still open.</summary>
         private static void run<T>(ProtocolForm form, string menuItem, string address, string button) where T : Form
         {
@@ -54,7 +45,7 @@ namespace Kalkulator1.Tests
             {
                 Ui.Open(form =>
                 {
-                    fill(Ui.Find<Panel>(form, "Form1panel"));
+                    Ui.Fill(form, "Form1panel");
                     run<Eksport>(form, "eksportujZSieciToolStripMenuItem", Address, "send");
                     Assert.Contains("Protokół został wysłany.", Ui.Messages);
                     Assert.Contains("<field_1_1>100</field_1_1>", File.ReadAllText(Path.Combine(folder, Ui.SaveName)));
@@ -87,7 +78,7 @@ namespace Kalkulator1.Tests
             {
                 Ui.Open(form =>
                 {
-                    fill(Ui.Find<Panel>(form, "Form1panel"));
+                    Ui.Fill(form, "Form1panel");
                     ((ToolStripMenuItem)Ui.Get(form, "plikiToolStripMenuItem")).PerformClick();
                     string saved = File.ReadAllText(Ui.SavePath);
                     Ui.Find<TextBox>(form, "field_1_1").Text = "101";
