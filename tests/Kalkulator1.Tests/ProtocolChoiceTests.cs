@@ -57,27 +57,9 @@ namespace Kalkulator1.Tests
             if (saveXml != null)
                 File.WriteAllText(Ui.WorkPath + "/saves/" + saveName, saveXml);
             list.Show();
-            bool shown = false;
-            Exception failure = null;
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                ProtocolForm form = Application.OpenForms.OfType<ProtocolForm>().FirstOrDefault(f => f.Visible);
-                if (form == null)
-                    return;
-                timer.Stop();
-                shown = true;
-                try { body?.Invoke(form); }
-                catch (Exception x) { failure = x; }
-                finally { form.Close(); }
-            };
-            timer.Start();
-            try { list.openProtocol(saveName, ou, ""); }
-            finally { timer.Dispose(); }
+            bool shown = Ui.Show(list, saveName, ou, body);
             Assert.False(list.wait.getPanel().Visible);
             list.Dispose();
-            if (failure != null)
-                throw new Exception("in the form: " + failure.Message, failure);
             return shown;
         }
 

@@ -78,26 +78,43 @@ namespace Kalkulator1.Tests
         }
 
         /// <summary>
-        /// Opens a protocol as the list does once a licence is chosen, runs body on the shown
-        /// form from its message loop, closes it and rethrows what body threw.
+        /// Opens a protocol in a fresh list as the list does once a licence is chosen and runs
+        /// body on the shown form from its message loop.
         /// </summary>
         public static void Open(Action<ProtocolForm> body, string ou = OU, bool fresh = true, string saveName = SaveName)
         {
             ProtocolsList list = NewList(fresh);
+            bool shown = Show(list, saveName, ou, body);
+            list.Dispose();
+            Assert.True(shown, "the form did not open: " + string.Join(" | ", Messages));
+        }
+
+        /// <summary>
+        /// Opens saveName through list.openProtocol, runs body on the shown form and closes it;
+        /// rethrows what body threw and tells whether the form was shown.
+        /// </summary>
+        public static bool Show(ProtocolsList list, string saveName, string ou, Action<ProtocolForm> body)
+        {
             Exception failure = null;
             bool shown = false;
-            When<ProtocolForm>(form =>
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
             {
+                ProtocolForm form = Application.OpenForms.OfType<ProtocolForm>().FirstOrDefault(f => f.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
                 shown = true;
-                try { body(form); }
-                catch (Exception e) { failure = e; }
+                try { body?.Invoke(form); }
+                catch (Exception x) { failure = x; }
                 finally { form.Close(); }
-            });
-            list.openProtocol(saveName, ou, "");
-            list.Dispose();
+            };
+            timer.Start();
+            try { list.openProtocol(saveName, ou, ""); }
+            finally { timer.Dispose(); }
             if (failure != null)
                 throw new Exception("in the form: " + failure.Message, failure);
-            Assert.True(shown, "the form did not open: " + string.Join(" | ", Messages));
+            return shown;
         }
 
         /// <summary>Runs act once a visible form of type T is open.</summary>
