@@ -364,6 +364,7 @@ namespace Kalkulator1
 
                                     }
 
+                                    currentStep = 1;
                                     buttonNext.Text = "Dalej";
                                     // Every possible "Dalej" handler is removed before one is
                                     // added. This keeps a single handler however many times import
@@ -719,6 +720,7 @@ namespace Kalkulator1
                      
                     }
 
+                    currentStep = 1;
                     buttonNext.Text = "Dalej";
                     buttonNext.Click -= new EventHandler(this.protocolForm2_Click);
                     buttonNext.Click -= new EventHandler(this.protocolSummation_Click);

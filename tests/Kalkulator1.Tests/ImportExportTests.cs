@@ -72,6 +72,28 @@ namespace Kalkulator1.Tests
         }
 
         [Fact]
+        public void ImportOfALaterStepSaveGoesBackToStepOneAndSavesThere()
+        {
+            Ui.Open(form =>
+            {
+                Ui.Fill(form, "Form1panel");
+                Ui.Next(form);
+                Ui.Fill(form, "Form2panel");
+                Ui.Next(form);
+                Ui.Next(form);
+                string text = exported(form);
+                Assert.Contains("<step>4</step>", text);
+                File.WriteAllText(Folder + "step4.xml", text.Replace("<field_1_1>100</field_1_1>", "<field_1_1>260</field_1_1>"));
+                Ui.Replies.Enqueue(DialogResult.Yes);
+                menu(form, "importujToolStripMenuItem", Folder + "step4.xml");
+                ((ToolStripMenuItem)Ui.Get(form, "plikiToolStripMenuItem")).PerformClick();
+                Assert.Equal("Protokół został zapisany", Ui.Messages.Last());
+                Assert.Equal("1", Ui.Saved().SelectSingleNode("/save/step").InnerText);
+                Assert.Equal("260", Ui.Saved().SelectSingleNode("/save/step1/field_1_1").InnerText);
+            });
+        }
+
+        [Fact]
         public void ImportOfAnotherProtocolOfTheCommissionIsStoredAsASeparateSave()
         {
             Ui.Open(form =>
