@@ -76,11 +76,7 @@ namespace Kalkulator1.Tests
         {
             Ui.Open(form =>
             {
-                Ui.Fill(form, "Form1panel");
-                Ui.Next(form);
-                Ui.Fill(form, "Form2panel");
-                Ui.Next(form);
-                Ui.Next(form);
+                Ui.ToCommittee(form);
                 string text = exported(form);
                 Assert.Contains("<step>4</step>", text);
                 File.WriteAllText(Folder + "step4.xml", text.Replace("<field_1_1>100</field_1_1>", "<field_1_1>260</field_1_1>"));

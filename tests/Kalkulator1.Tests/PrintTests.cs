@@ -46,11 +46,7 @@ namespace Kalkulator1.Tests
         {
             Ui.Open(form =>
             {
-                Ui.Fill(form, "Form1panel");
-                Ui.Next(form);
-                Ui.Fill(form, "Form2panel");
-                Ui.Next(form);
-                Ui.Next(form);
+                Ui.ToCommittee(form);
                 Ui.Call(form, "signCurrentProtocol");
                 Assert.True(0 == (int)Ui.Get(form, "currentStep"), string.Join(" | ", Ui.Messages));
                 string sum = (string)Ui.Get(form, "codeBarCode");

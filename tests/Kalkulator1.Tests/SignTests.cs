@@ -17,17 +17,11 @@ namespace Kalkulator1.Tests
         /// <summary>Walks the sample to the sign page: happy values in steps 1 and 2, every member present.</summary>
         private static void toSignPage(ProtocolForm form)
         {
-            Button next = Ui.Find<Button>(form, "buttonNext");
-            foreach (string panel in new[] { "Form1panel", "Form2panel" })
-            {
-                Ui.Fill(form, panel);
-                next.PerformClick();
-            }
-            next.PerformClick();
+            Ui.ToCommittee(form);
             DataGridView members = Ui.Find<DataGridView>(form, "personList");
             for (int r = 0; r < members.Rows.Count - 1; r++)
                 members.Rows[r].Cells["action3"].Value = true;
-            next.PerformClick();
+            Ui.Next(form);
             Assert.True(Ui.Find<Panel>(form, "signPanel").Visible, string.Join(" | ", Ui.Messages));
         }
 

@@ -53,6 +53,17 @@ namespace Kalkulator1.Tests
             Find<Button>(form, "buttonNext").PerformClick();
         }
 
+        /// <summary>Walks the sample with the happy values in steps 1 and 2 to the committee page.</summary>
+        public static void ToCommittee(Form form)
+        {
+            foreach (string panel in new[] { "Form1panel", "Form2panel" })
+            {
+                Fill(form, panel);
+                Next(form);
+            }
+            Next(form);
+        }
+
         /// <summary>The sample's save file as it is on disk.</summary>
         public static XmlDocument Saved()
         {
