@@ -470,16 +470,21 @@ namespace Kalkulator1
             }
         }
 
+        private bool refocusing;
+
         /// <summary>
         /// Remembers the field that lost focus. If it is empty, focus is put back on it so it
         /// cannot be left blank.
         /// </summary>
         private void LostFocus(object sender, System.EventArgs e)
         {
+            if (refocusing) return;
             lastControl = sender as Control;
             if((sender as Control).Text == "")
             {
+                refocusing = true;
                 ActiveControl = lastControl;
+                refocusing = false;
             }
         }
 

@@ -101,6 +101,21 @@ namespace Kalkulator1.Tests
         }
 
         [Fact]
+        public void AnEmptyFieldKeepsTheFocusWhenAnotherEmptyFieldIsEntered()
+        {
+            Ui.Open(form =>
+            {
+                Panel step1 = Ui.Find<Panel>(form, "Form1panel");
+                Control first = step1.Controls["field_1_1"], other = step1.Controls["field_1_3"];
+                Assert.Equal("", first.Text + other.Text);
+                first.Focus();
+                other.Focus();
+                Ui.Pump(50);
+                Assert.True(first.Focused);
+            });
+        }
+
+        [Fact]
         public void WarningsAdvanceAndTheirExplanationsMustBeFilled()
         {
             Ui.Open(form =>
