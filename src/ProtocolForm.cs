@@ -180,7 +180,7 @@ namespace Kalkulator1
             committeePanel.Visible = false;
             currentStep = 1;
             goodcertificate = false;
-            personList.CellClick += new DataGridViewCellEventHandler(committee_CellClick);
+            personList.CellContentClick += new DataGridViewCellEventHandler(committee_CellClick);
             currentCommittee = false;
             clicNext = false;
             imported = false;
@@ -658,7 +658,7 @@ namespace Kalkulator1
 
                     // This handler is attached only when the form opens successfully. The other
                     // constructor attaches it separately.
-                    personList.CellClick += new DataGridViewCellEventHandler(committee_CellClick);
+                    personList.CellContentClick += new DataGridViewCellEventHandler(committee_CellClick);
 
                     currentCommittee = false;
                     clicNext = false;

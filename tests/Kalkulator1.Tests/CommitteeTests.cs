@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
@@ -127,7 +128,7 @@ namespace Kalkulator1.Tests
                 toSummation(form);
                 next(form);
                 DataGridView grid = Ui.Find<DataGridView>(form, "personList");
-                Ui.Call(grid, "OnCellClick", new DataGridViewCellEventArgs(grid.Columns["remove"].Index, 0));
+                Ui.Call(grid, "OnCellContentClick", new DataGridViewCellEventArgs(grid.Columns["remove"].Index, 0));
                 Assert.Equal(new[] { "Barbara", "Cezary" }, column(grid, "Imię"));
                 Assert.Equal(new[] { "1", "2" }, column(grid, "lp"));
                 grid.Rows[0].Cells["action3"].Value = true;
@@ -155,6 +156,25 @@ namespace Kalkulator1.Tests
                 Assert.Equal(new[] { "PRZEWODNICZĄCY", "ZASTĘPCA", "CZŁONEK" }, column(grid, "Funkcja"));
                 Assert.Null(grid.Rows[0].Cells["action3"].Value);
             }, fresh: false);
+        }
+
+        [Fact]
+        public void PresenceTickedLastIsSavedTicked()
+        {
+            Ui.Open(form =>
+            {
+                Ui.ToCommittee(form);
+                DataGridView grid = Ui.Find<DataGridView>(form, "personList");
+                grid.Rows[0].Cells["action3"].Value = true;
+                grid.Rows[1].Cells["action3"].Value = true;
+                Rectangle cell = grid.GetCellDisplayRectangle(grid.Columns["action3"].Index, 2, false);
+                MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0);
+                foreach (string mouse in new[] { "OnMouseDown", "OnMouseUp", "OnClick", "OnMouseClick" })
+                    Ui.Call(grid, mouse, click);
+                ((ToolStripMenuItem)Ui.Get(form, "plikiToolStripMenuItem")).PerformClick();
+                Assert.Equal("Protokół został zapisany", Ui.Messages.Last());
+                Assert.Equal("True", Ui.Saved().SelectSingleNode("/save/komisja_sklad/osoba[@imie='Cezary']/@obecny").Value);
+            });
         }
 
         private static void next(ProtocolForm form)
