@@ -174,6 +174,8 @@ namespace Kalkulator1
                 }
                 // The error flag is reset after each pass so the next validation starts clean.
                 error = false;
+                // Next, disabled while validating, is enabled again on every path of this branch.
+                buttonNext.Enabled = true;
             }
             else
             {
@@ -222,8 +224,6 @@ namespace Kalkulator1
                 bottomPanel.Location = new Point(committeePanel.Location.X, committeePanel.Location.Y + committeePanel.Size.Height);
                	saves(currentStep);
             }
-            // This runs on every path and re-enables Next after any branch above disabled it.
-            buttonNext.Enabled = true;
         }
 
         /// <summary>
@@ -491,7 +491,7 @@ namespace Kalkulator1
                                     if (error2 == 0)
                                     {
                                         zORp = "Z";
-                                        errorProvider1.SetErrorWithCount(komisjaL2,  wymaganaLPCO.ToString() ?? "", "SNM10", "4");
+                                        errorProvider1.SetErrorWithCount(komisjaL2, "", "SNM10", "4");
                                         errorPanel.Visible = false;
                                         signProtocol_Click(sender, e);
                                         return;

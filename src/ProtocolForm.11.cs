@@ -133,7 +133,10 @@ namespace Kalkulator1
                         (sender as TextBox).ForeColor = System.Drawing.Color.Black;
                         (sender as TextBox).BackColor = SystemColors.Window;
                     }
-                    (sender as TextBox).Text = Convert.ToInt32((sender as TextBox).Text).ToString();
+                    // A number too large for int keeps its text; the range check reports it.
+                    int number;
+                    if (int.TryParse((sender as TextBox).Text, out number))
+                        (sender as TextBox).Text = number.ToString();
                 }
             }
             else

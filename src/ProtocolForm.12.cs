@@ -405,9 +405,8 @@ namespace Kalkulator1
             List<Label> warningLabelsKomisja = new List<Label>();
             warningLabelsKomisja.Add(HeadingW4);
 
-            // This loop follows the same grouping as the error loop. The difference is that the
-            // header and step one and two tooltip lookups are not wrapped in try/catch, so a key
-            // that names no control in those panels throws out of the loop here.
+            // This loop follows the same grouping as the error loop, and as there a key that
+            // names no control in a panel skips only that field's tooltip.
             foreach (KeyValuePair<string, Dictionary<string, SOLLATECValue>> warning in warnings)
             {
 
@@ -486,25 +485,29 @@ namespace Kalkulator1
                 }
                 // A field may get a tooltip from the error pass and then from this pass.
                 // SetToolTip replaces the text, so the later pass wins on that control.
-                if (hr != "")
-                {
-                    if (protocolHeader.Controls[outerDictionary.Key].Enabled) {
-                        tooltipErrors.SetToolTip(protocolHeader.Controls[outerDictionary.Key], hr);
-                      }
-                }
-                if (mr != "")
-                {
-                    if (Form1panel.Controls[outerDictionary.Key].Enabled) {
-                        tooltipErrors.SetToolTip(Form1panel.Controls[outerDictionary.Key], mr);
-                      }
-                    if (step == 2)
+                try {
+                    if (hr != "")
                     {
-                        if (Form2panel.Controls[outerDictionary.Key].Enabled) {
-                            tooltipErrors.SetToolTip(Form2panel.Controls[outerDictionary.Key], mr);
-                        }
-
+                        if (protocolHeader.Controls[outerDictionary.Key].Enabled) {
+                            tooltipErrors.SetToolTip(protocolHeader.Controls[outerDictionary.Key], hr);
+                          }
                     }
-                }
+                } catch (Exception ex) { }
+                try {
+                    if (mr != "")
+                    {
+                        if (Form1panel.Controls[outerDictionary.Key].Enabled) {
+                            tooltipErrors.SetToolTip(Form1panel.Controls[outerDictionary.Key], mr);
+                          }
+                        if (step == 2)
+                        {
+                            if (Form2panel.Controls[outerDictionary.Key].Enabled) {
+                                tooltipErrors.SetToolTip(Form2panel.Controls[outerDictionary.Key], mr);
+                            }
+
+                        }
+                    }
+                } catch (Exception ex) { }
                 // Step three warnings use the same fallback order as errors: SummationPanel first,
                 // then raportPanel when the first lookup throws.
                 try
@@ -673,7 +676,7 @@ namespace Kalkulator1
             HwarningLabels1_2.Add(HeadingWX2);
 
             Label HeadingWX3 = new Label();
-            HeadingWX3.Text = "Ostrzeżenia blokujące wydruk ( (Krok 3)";
+            HeadingWX3.Text = "Ostrzeżenia blokujące wydruk (Krok 3)";
             HeadingWX3.AutoSize = true;
             HeadingWX3.MaximumSize = new Size(errorWarningPanel.Size.Width - 20, 0);
             HeadingWX3.Font = new Font(myfont, 9f, System.Drawing.FontStyle.Bold);
@@ -696,9 +699,8 @@ namespace Kalkulator1
             List<Label> HwarningLabelsKomisja = new List<Label>();
             HwarningLabelsKomisja.Add(HeadingWX4);
 
-            // Print-blocking warnings are grouped like the others. Step three keys are looked up
-            // only on SummationPanel, with no raportPanel fallback, and none of the lookups here
-            // are inside try/catch.
+            // Print-blocking warnings are grouped like the others, with the same guarded lookups
+            // and the same raportPanel fallback for step three keys.
             foreach (KeyValuePair<string, Dictionary<string, SOLLATECValue>> hardwarning in hardwarnings)
             {
 
@@ -777,32 +779,44 @@ namespace Kalkulator1
                     }
 
                 }
-                if (hr != "")
-                {
-                    if (protocolHeader.Controls[outerDictionary.Key].Enabled) {
-                        tooltipErrors.SetToolTip(protocolHeader.Controls[outerDictionary.Key], hr);
-                      }
-                }
-                if (mr != "")
-                {
-                    if (Form1panel.Controls[outerDictionary.Key].Enabled) {
-                        tooltipErrors.SetToolTip(Form1panel.Controls[outerDictionary.Key], mr);
-                      }
-                    // As in the other passes, Form2panel gets the text only on step 2.
-                    if (step == 2)
+                try {
+                    if (hr != "")
                     {
-                        if(Form2panel.Controls[outerDictionary.Key].Enabled)
-                        {
-                            tooltipErrors.SetToolTip(Form2panel.Controls[outerDictionary.Key], mr);
-                        }
-                       
+                        if (protocolHeader.Controls[outerDictionary.Key].Enabled) {
+                            tooltipErrors.SetToolTip(protocolHeader.Controls[outerDictionary.Key], hr);
+                          }
                     }
-                }
+                } catch (Exception ex) { }
+                try {
+                    if (mr != "")
+                    {
+                        if (Form1panel.Controls[outerDictionary.Key].Enabled) {
+                            tooltipErrors.SetToolTip(Form1panel.Controls[outerDictionary.Key], mr);
+                          }
+                        // As in the other passes, Form2panel gets the text only on step 2.
+                        if (step == 2)
+                        {
+                            if(Form2panel.Controls[outerDictionary.Key].Enabled)
+                            {
+                                tooltipErrors.SetToolTip(Form2panel.Controls[outerDictionary.Key], mr);
+                            }
+                       
+                        }
+                    }
+                } catch (Exception ex) { }
                 if (mrk != "")
                 {
-                    if (SummationPanel.Controls[outerDictionary.Key].Enabled) {
-                        tooltipErrors.SetToolTip(SummationPanel.Controls[outerDictionary.Key], mrk);
-                       }
+                    try {
+                        if (SummationPanel.Controls[outerDictionary.Key].Enabled) {
+                            tooltipErrors.SetToolTip(SummationPanel.Controls[outerDictionary.Key], mrk);
+                           }
+                    } catch (Exception ex) {
+                        try {
+                            if (raportPanel.Controls[outerDictionary.Key].Enabled) {
+                                tooltipErrors.SetToolTip(raportPanel.Controls[outerDictionary.Key], mrk);
+                            }
+                        } catch (Exception ex2) { }
+                    }
                 }
             }
 

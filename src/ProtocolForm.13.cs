@@ -509,14 +509,14 @@ namespace Kalkulator1
                                 {
                                     try
                                     {
-                                        ValidationRange tempRange = range["step2_" + control.Name];
+                                        ValidationRange tempRange = range[control.Name];
                                         string pattern = "^[0-9]+$";
-                                        Match match = Regex.Match(Form2panel.Controls["step2_" + control.Name].Text, pattern);
+                                        Match match = Regex.Match(Form2panel.Controls[control.Name].Text, pattern);
                                         if (match.Success)
                                         {
                                             try
                                             {
-                                                int wartosc = Convert.ToInt32(Form2panel.Controls["step2_" + control.Name].Text);
+                                                int wartosc = Convert.ToInt32(Form2panel.Controls[control.Name].Text);
                                                 if (wartosc < tempRange.getMin() || wartosc > tempRange.getMax())
                                                 {
                                                     if (tempRange.getMin() != 0 || tempRange.getMax() != 0)
@@ -855,14 +855,14 @@ namespace Kalkulator1
                                 {
                                     try
                                     {
-                                        ValidationRange tempRange = range["step2_" + control.Name];
+                                        ValidationRange tempRange = range[control.Name];
                                         string pattern = "^[0-9]+$";
-                                        Match match = Regex.Match(Form2panel.Controls["step2_" + control.Name].Text, pattern);
+                                        Match match = Regex.Match(Form2panel.Controls[control.Name].Text, pattern);
                                         if (match.Success)
                                         {
                                             try
                                             {
-                                                int wartosc = Convert.ToInt32(Form2panel.Controls["step2_" + control.Name].Text);
+                                                int wartosc = Convert.ToInt32(Form2panel.Controls[control.Name].Text);
                                                 if (wartosc < tempRange.getMin() || wartosc > tempRange.getMax())
                                                 {
                                                     if (tempRange.getMin() != 0 || tempRange.getMax() != 0)

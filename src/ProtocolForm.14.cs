@@ -439,18 +439,17 @@ namespace Kalkulator1
                                 {
                                     try
                                     {
-                                        // In the Form2 number check, both the range and the Form2
-                                        // control are looked up under the "step2_"-prefixed name.
-                                        // The type lookup and the other Form2 checks use the bare
-                                        // name. A missing range entry under the prefixed key skips
-                                        // the number check through the empty catch below.
-                                        ValidationRange r = range["step2_" + tmpF1.Name];
+                                        // The range and the Form2 control are looked up under the
+                                        // bare name, as the type lookup and the other Form2 checks
+                                        // are. A field with no range entry skips the number check
+                                        // through the empty catch below.
+                                        ValidationRange r = range[tmpF1.Name];
                                         string pattern = @"^[0-9]+$";
-                                        if (Regex.IsMatch(Form2panel.Controls["step2_" + tmpF1.Name].Text, pattern))
+                                        if (Regex.IsMatch(Form2panel.Controls[tmpF1.Name].Text, pattern))
                                         {
                                             try
                                             {
-                                                int temp = Convert.ToInt32(Form2panel.Controls["step2_" + tmpF1.Name].Text);
+                                                int temp = Convert.ToInt32(Form2panel.Controls[tmpF1.Name].Text);
                                                 if (temp < r.getMin() || temp > r.getMax())
                                                 {
                                                     if (r.getMin() != 0 || r.getMax() != 0)
@@ -735,12 +734,12 @@ namespace Kalkulator1
                                     string pattern = @"^[0-9]+$";
                                     try
                                     {
-                                        ValidationRange r = range["step2_" + tmpF1.Name];
-                                        if (Regex.IsMatch(Form2panel.Controls["step2_" + tmpF1.Name].Text, pattern))
+                                        ValidationRange r = range[tmpF1.Name];
+                                        if (Regex.IsMatch(Form2panel.Controls[tmpF1.Name].Text, pattern))
                                         {
                                             try
                                             {
-                                                int temp = Convert.ToInt32(Form2panel.Controls["step2_" + tmpF1.Name].Text);
+                                                int temp = Convert.ToInt32(Form2panel.Controls[tmpF1.Name].Text);
                                                 if (temp < r.getMin() || temp > r.getMax())
                                                 {
                                                     if (r.getMin() != 0 || r.getMax() != 0)

@@ -233,7 +233,7 @@ namespace Kalkulator1
                                     if (File.Exists(validateDefinitionName))
                                         validateDefinition.Load(validateDefinitionName);
                                     else
-                                        isKLK = false;
+                                        isKLKWali = false;
                                 }
                                 // The save is reloaded from its new location so that the form
                                 // works on the moved file.
@@ -245,11 +245,12 @@ namespace Kalkulator1
                                 }
 
                                 string nazwa = "";
-                                XmlNode jns4 = header.SelectSingleNode("/akcja_wyborcza/jns");
+                                XmlNodeList jns4 = header.SelectNodes("/akcja_wyborcza/jns/*");
                                 // The organ name is looked up in the campaign header under the jns
-                                // node and is used by the RDA branches below. If nothing matches
-                                // it stays empty, so neither 1465 branch that checks the name is
-                                // taken. A missing "nr", "kod" or "inst_jns" attribute throws
+                                // node and is used by the RDA branches below. If nothing matches,
+                                // or the header file is missing and the document empty, it stays
+                                // empty, so neither 1465 branch that checks the name is taken. A
+                                // missing "nr", "kod" or "inst_jns" attribute throws
                                 // NullReferenceException.
                                 foreach (XmlNode jnsNode in jns4)
                                 {
@@ -706,28 +707,23 @@ namespace Kalkulator1
                     }
                 }
                 catch (Exception) { }
-                if (!tmp || !tmp1)
+                // The AD14 error stands only while the check fails and the explanation is still
+                // the default. Otherwise, also once the check passes, the else branch clears it.
+                if ((!tmp || !tmp1) && SummationPanel.Controls["field_3_14"].Text == "brak uwag")
                 {
-                    // When the check fails but the explanation is already filled in, the AD14
-                    // error is cleared in the else branch. When the check passes, this block is
-                    // skipped, so any earlier AD14 error and its red colouring remain until this
-                    // runs again with a failing check and an explanation present.
-                    if (SummationPanel.Controls["field_3_14"].Text == "brak uwag")
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_14"], "W polu 14 musi zostać podane wyjaśnienie.", "AD14", stepControl(SummationPanel));
+                    SummationPanel.Controls["field_3_14"].ForeColor = Color.Red;
+                    SummationPanel.Controls["field_3_14"].BackColor = SystemColors.Info;
+                }
+                else
+                {
+                    // Passing an empty message clears only the AD14 entry. The colours are
+                    // reset only when no other error remains on the same control.
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_14"], "", "AD14", stepControl(SummationPanel));
+                    if (!errorProvider1.hasError(SummationPanel.Controls["field_3_14"]))
                     {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_14"], "W polu 14 musi zostać podane wyjaśnienie.", "AD14", stepControl(SummationPanel));
-                        SummationPanel.Controls["field_3_14"].ForeColor = Color.Red;
-                        SummationPanel.Controls["field_3_14"].BackColor = SystemColors.Info;
-                    }
-                    else
-                    {
-                        // Passing an empty message clears only the AD14 entry. The colours are
-                        // reset only when no other error remains on the same control.
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_14"], "", "AD14", stepControl(SummationPanel));
-                        if (!errorProvider1.hasError(SummationPanel.Controls["field_3_14"]))
-                        {
-                            SummationPanel.Controls["field_3_14"].ForeColor = Color.Black;
-                            SummationPanel.Controls["field_3_14"].BackColor = SystemColors.Window;
-                        }
+                        SummationPanel.Controls["field_3_14"].ForeColor = Color.Black;
+                        SummationPanel.Controls["field_3_14"].BackColor = SystemColors.Window;
                     }
                 }
 
@@ -752,22 +748,19 @@ namespace Kalkulator1
                     }
                 }
                 catch (Exception) { }
-                if (!tmp || !tmp1)
+                if ((!tmp || !tmp1) && SummationPanel.Controls["field_3_15"].Text == "brak uwag")
                 {
-                    if (SummationPanel.Controls["field_3_15"].Text == "brak uwag")
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_15"], "W polu 15 musi zostać podane wyjaśnienie.", "AD15", stepControl(SummationPanel));
+                    SummationPanel.Controls["field_3_15"].ForeColor = Color.Red;
+                    SummationPanel.Controls["field_3_15"].BackColor = SystemColors.Info;
+                }
+                else
+                {
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_15"], "", "AD15", stepControl(SummationPanel));
+                    if (!errorProvider1.hasError(SummationPanel.Controls["field_3_15"]))
                     {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_15"], "W polu 15 musi zostać podane wyjaśnienie.", "AD15", stepControl(SummationPanel));
-                        SummationPanel.Controls["field_3_15"].ForeColor = Color.Red;
-                        SummationPanel.Controls["field_3_15"].BackColor = SystemColors.Info;
-                    }
-                    else
-                    {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_15"], "", "AD15", stepControl(SummationPanel));
-                        if (!errorProvider1.hasError(SummationPanel.Controls["field_3_15"]))
-                        {
-                            SummationPanel.Controls["field_3_15"].ForeColor = Color.Black;
-                            SummationPanel.Controls["field_3_15"].BackColor = SystemColors.Window;
-                        }
+                        SummationPanel.Controls["field_3_15"].ForeColor = Color.Black;
+                        SummationPanel.Controls["field_3_15"].BackColor = SystemColors.Window;
                     }
                 }
                 tmp = false;
@@ -781,22 +774,19 @@ namespace Kalkulator1
                     }
                 }
                 catch (Exception) { }
-                if (!tmp)
+                if (!tmp && SummationPanel.Controls["field_3_16"].Text == "brak uwag")
                 {
-                    if (SummationPanel.Controls["field_3_16"].Text == "brak uwag")
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_16"], "W polu 16 musi zostać podane wyjaśnienie.", "AD16", stepControl(SummationPanel));
+                    SummationPanel.Controls["field_3_16"].ForeColor = Color.Red;
+                    SummationPanel.Controls["field_3_16"].BackColor = SystemColors.Info;
+                }
+                else
+                {
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_16"], "", "AD16", stepControl(SummationPanel));
+                    if (!errorProvider1.hasError(SummationPanel.Controls["field_3_16"]))
                     {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_16"], "W polu 16 musi zostać podane wyjaśnienie.", "AD16", stepControl(SummationPanel));
-                        SummationPanel.Controls["field_3_16"].ForeColor = Color.Red;
-                        SummationPanel.Controls["field_3_16"].BackColor = SystemColors.Info;
-                    }
-                    else
-                    {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_16"], "", "AD16", stepControl(SummationPanel));
-                        if (!errorProvider1.hasError(SummationPanel.Controls["field_3_16"]))
-                        {
-                            SummationPanel.Controls["field_3_16"].ForeColor = Color.Black;
-                            SummationPanel.Controls["field_3_16"].BackColor = SystemColors.Window;
-                        }
+                        SummationPanel.Controls["field_3_16"].ForeColor = Color.Black;
+                        SummationPanel.Controls["field_3_16"].BackColor = SystemColors.Window;
                     }
                 }
             }
@@ -814,22 +804,19 @@ namespace Kalkulator1
                     }
                 }
                 catch (Exception) { }
-                if (!tmp1)
+                if (!tmp1 && SummationPanel.Controls["field_3_14"].Text == "brak uwag")
                 {
-                    if (SummationPanel.Controls["field_3_14"].Text == "brak uwag")
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_14"], "W polu 14 musi zostać podane wyjaśnienie.", "AD14", stepControl(SummationPanel));
+                    SummationPanel.Controls["field_3_14"].ForeColor = Color.Red;
+                    SummationPanel.Controls["field_3_14"].BackColor = SystemColors.Info;
+                }
+                else
+                {
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_14"], "", "AD14", stepControl(SummationPanel));
+                    if (!errorProvider1.hasError(SummationPanel.Controls["field_3_14"]))
                     {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_14"], "W polu 14 musi zostać podane wyjaśnienie.", "AD14", stepControl(SummationPanel));
-                        SummationPanel.Controls["field_3_14"].ForeColor = Color.Red;
-                        SummationPanel.Controls["field_3_14"].BackColor = SystemColors.Info;
-                    }
-                    else
-                    {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_14"], "", "AD14", stepControl(SummationPanel));
-                        if (!errorProvider1.hasError(SummationPanel.Controls["field_3_14"]))
-                        {
-                            SummationPanel.Controls["field_3_14"].ForeColor = Color.Black;
-                            SummationPanel.Controls["field_3_14"].BackColor = SystemColors.Window;
-                        }
+                        SummationPanel.Controls["field_3_14"].ForeColor = Color.Black;
+                        SummationPanel.Controls["field_3_14"].BackColor = SystemColors.Window;
                     }
                 }
 
@@ -852,22 +839,19 @@ namespace Kalkulator1
                     }
                 }
                 catch (Exception) { }
-                if (!tmp || !tmp1)
+                if ((!tmp || !tmp1) && SummationPanel.Controls["field_3_15"].Text == "brak uwag")
                 {
-                    if (SummationPanel.Controls["field_3_15"].Text == "brak uwag")
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_15"], "W polu 15 musi zostać podane wyjaśnienie.", "AD15", stepControl(SummationPanel));
+                    SummationPanel.Controls["field_3_15"].ForeColor = Color.Red;
+                    SummationPanel.Controls["field_3_15"].BackColor = SystemColors.Info;
+                }
+                else
+                {
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_15"], "", "AD15", stepControl(SummationPanel));
+                    if (!errorProvider1.hasError(SummationPanel.Controls["field_3_15"]))
                     {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_15"], "W polu 15 musi zostać podane wyjaśnienie.", "AD15", stepControl(SummationPanel));
-                        SummationPanel.Controls["field_3_15"].ForeColor = Color.Red;
-                        SummationPanel.Controls["field_3_15"].BackColor = SystemColors.Info;
-                    }
-                    else
-                    {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_15"], "", "AD15", stepControl(SummationPanel));
-                        if (!errorProvider1.hasError(SummationPanel.Controls["field_3_15"]))
-                        {
-                            SummationPanel.Controls["field_3_15"].ForeColor = Color.Black;
-                            SummationPanel.Controls["field_3_15"].BackColor = SystemColors.Window;
-                        }
+                        SummationPanel.Controls["field_3_15"].ForeColor = Color.Black;
+                        SummationPanel.Controls["field_3_15"].BackColor = SystemColors.Window;
                     }
                 }
                 tmp = false;
@@ -879,22 +863,19 @@ namespace Kalkulator1
                     }
                 }
                 catch (Exception) { }
-                if (!tmp)
+                if (!tmp && SummationPanel.Controls["field_3_16"].Text == "brak uwag")
                 {
-                    if (SummationPanel.Controls["field_3_16"].Text == "brak uwag")
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_16"], "W polu 16 musi zostać podane wyjaśnienie.", "AD16", stepControl(SummationPanel));
+                    SummationPanel.Controls["field_3_16"].ForeColor = Color.Red;
+                    SummationPanel.Controls["field_3_16"].BackColor = SystemColors.Info;
+                }
+                else
+                {
+                    errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_16"], "", "AD16", stepControl(SummationPanel));
+                    if (!errorProvider1.hasError(SummationPanel.Controls["field_3_16"]))
                     {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_16"], "W polu 16 musi zostać podane wyjaśnienie.", "AD16", stepControl(SummationPanel));
-                        SummationPanel.Controls["field_3_16"].ForeColor = Color.Red;
-                        SummationPanel.Controls["field_3_16"].BackColor = SystemColors.Info;
-                    }
-                    else
-                    {
-                        errorProvider1.SetErrorWithCount(SummationPanel.Controls["field_3_16"], "", "AD16", stepControl(SummationPanel));
-                        if (!errorProvider1.hasError(SummationPanel.Controls["field_3_16"]))
-                        {
-                            SummationPanel.Controls["field_3_16"].ForeColor = Color.Black;
-                            SummationPanel.Controls["field_3_16"].BackColor = SystemColors.Window;
-                        }
+                        SummationPanel.Controls["field_3_16"].ForeColor = Color.Black;
+                        SummationPanel.Controls["field_3_16"].BackColor = SystemColors.Window;
                     }
                 }
             }

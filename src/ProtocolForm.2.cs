@@ -145,13 +145,12 @@ namespace Kalkulator1
                     xmlBody = xmlBody + "<skresleni>" + xmlKandydaci + "</skresleni>";
                     xmlBody = xmlBody + "</form>";
                     // Copies every attribute of the committee definition root onto the saved
-                    // element. The values are inserted without escaping, so a quote or an
-                    // ampersand in them breaks the file.
+                    // element, with the values escaped.
                     xmlBody = xmlBody + "<komisja_sklad";
                     XmlNode cns = this.committee.SelectSingleNode("/komisja_sklad");
                     foreach (XmlAttribute atr in cns.Attributes)
                     {
-                        xmlBody = xmlBody + " " + atr.Name + "=\"" + atr.Value + "\"";
+                        xmlBody = xmlBody + " " + atr.Name + "=\"" + escapeXml(atr.Value) + "\"";
                     }
                     xmlBody = xmlBody + ">";
                     // Count-1 skips the last grid row, assumed to be the new-row placeholder of an

@@ -185,10 +185,10 @@ namespace Kalkulator1
                     xml += "<komisja_sklad";
                     XmlNode doc_radny = committee.SelectSingleNode("/komisja_sklad");
                     // The root attributes of the committee definition are copied to the saved
-                    // element as they are, without escaping.
+                    // element, with the values escaped.
                     foreach (XmlAttribute attr in doc_radny.Attributes)
                     {
-                        xml += " " + attr.Name + "=\"" + attr.Value + "\"";
+                        xml += " " + attr.Name + "=\"" + escapeXml(attr.Value) + "\"";
                     }
                     xml += ">";
                     // Count - 1 skips the grid's trailing new-entry row.

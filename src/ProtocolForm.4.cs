@@ -171,7 +171,7 @@ namespace Kalkulator1
                     XmlNode committee_attributes = committee.SelectSingleNode("/komisja_sklad");
                     foreach (XmlAttribute attribute in committee_attributes.Attributes)
                     {
-                        c = c + " " + attribute.Name + "=\"" + attribute.Value + "\"";
+                        c = c + " " + attribute.Name + "=\"" + escapeXml(attribute.Value) + "\"";
                     }
                     c += ">";
                     // The last grid row is left out; in a DataGridView that allows adding rows,

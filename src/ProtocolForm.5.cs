@@ -138,7 +138,7 @@ namespace Kalkulator1
                                     label.MaximumSize = new Size(width, 0);
                                     label.Font = new Font(myfont, (float)10);
                                     label.Padding = new Padding(10, 0, 10, 0);
-                                    if (boldAttr.Value == "true")
+                                    if (boldAttr != null && boldAttr.Value == "true")
                                     {
                                         label.Font = new Font(myfont, (float)10, FontStyle.Bold);
 
@@ -290,10 +290,9 @@ namespace Kalkulator1
                                                 textbox.LostFocus += LostFocus;
                                                 textbox.Location = new Point(left, top);
                                                 // The saved value is applied first in this masked
-                                                // branch, so any later default assignment in the
-                                                // branch overrides it. The plain TextBox branch
-                                                // applies the default first and the saved value
-                                                // second.
+                                                // branch, and again after the defaults at the end of
+                                                // it, so it wins over them as it does in the plain
+                                                // TextBox branch.
                                                 XmlNode tempxerr = save.SelectSingleNode("/save/header/" + textbox.Name);
                                                 if (tempxerr != null)
                                                 {
@@ -368,14 +367,22 @@ namespace Kalkulator1
                                                     }
                                                     catch (ArgumentException) { }
                                                 }
-                                                // This runs after the saved value, the regex-checked
-                                                // default and the date taken from
-                                                // "data-ost-aktualizacji". A non-empty valueDefault
-                                                // therefore replaces all of them, whether or not it
-                                                // matched the pattern.
-                                                if (valueDefault != null && valueDefault.Value != "")
+                                                // The mask set above clears a text set before it,
+                                                // so the saved value is applied here once more. A
+                                                // field with nothing saved gets a non-empty
+                                                // valueDefault, whether or not it matched the
+                                                // pattern. A date taken from "data-ost-aktualizacji"
+                                                // is kept.
+                                                if (!(valueName.Value == "data-ost-aktualizacji" && dataAktualizacjiNode != null))
                                                 {
-                                                    textbox.Text = valueDefault.Value;
+                                                    if (tempxerr != null)
+                                                    {
+                                                        textbox.Text = tempxerr.InnerText;
+                                                    }
+                                                    else if (valueDefault != null && valueDefault.Value != "")
+                                                    {
+                                                        textbox.Text = valueDefault.Value;
+                                                    }
                                                 }
                                                 // Only editable fields and hand-edit buttons are
                                                 // listed in headerField.

@@ -362,11 +362,9 @@ namespace Kalkulator1 {
                                                 yy = yy + la.Size.Height + 30;
                                             }
 
-                                            // This tests field1, the parent field, not the child
-                                            // element. The note branch runs only when field1 is
-                                            // named "note", and field1 was already required to be
-                                            // "field".
-                                            if (field1.Name == "note") {
+                                            // A note child of the field shows its text after an
+                                            // "Uwaga" label.
+                                            if (fields.Name == "note") {
                                                 xx = 10;
 
                                                 Label la2 = new Label();
@@ -380,7 +378,7 @@ namespace Kalkulator1 {
                                                 Form1panel.Controls.Add(la2);
 
                                                 Label la = new Label();
-                                                la.Text = field1.InnerText;
+                                                la.Text = fields.InnerText;
                                                 la.AutoSize = true;
                                                 la.MaximumSize = new Size(700, 0);
                                                 la.Font = new Font(myfont, 9, FontStyle.Regular);
@@ -718,8 +716,8 @@ namespace Kalkulator1 {
                                             if (fields.Name =="patternlist"){
 
                                                 // nr is the list number put in place of "Y" in save
-                                                // names. It moves on only after a list with status
-                                                // "R".
+                                                // names. It moves on after each list with status "R"
+                                                // or "U".
                                                 int nr=1;
                                                 // ii2 numbers the shown candidates within one list.
                                                 // It is reset to 1 at each patternrows.
@@ -1058,17 +1056,16 @@ namespace Kalkulator1 {
                                                                 countcandidatesoflist.Add(new int[2]{nr,ii2-1});
                                                             }
                                                         }
-                                                        // nr and the extra 30 px gap advance only for "R"
-                                                        // lists.
+                                                        // The extra 30 px gap is only for "R" lists; nr
+                                                        // also moves on after a "U" list, below.
                                                         nr++;
                                                         yy = yy + 30;
                                                     }
                                                 
 		    
                                                     // "U" lists build no visible controls. Their
-                                                    // placeholders use the current nr, which has not
-                                                    // been increased by this list, so they share Y with
-                                                    // the next "R" list.
+                                                    // placeholders use the current nr, which then
+                                                    // moves on, so the next "R" list gets its own Y.
                                                     if (notActivList!=null && notActivList.Value=="U") {
                                                         foreach(XmlNode title in fields) {
                                                             if (title.Name == "patternrow") {
@@ -1246,6 +1243,7 @@ namespace Kalkulator1 {
                                                                 }
                                                             }
                                                         }
+                                                        nr++;
                                                     }
                                                 }
                                             }
@@ -1577,8 +1575,6 @@ namespace Kalkulator1 {
 
 
                 buttonNext.Text = "Dalej";
-                // This handler is attached to the form itself, not to the Next button.
-                this.Click += protocolForm2_Click;			
 
             } catch (System.Xml.XmlException ex) {
                 // Only XML errors and null references are caught. Either way a message is shown

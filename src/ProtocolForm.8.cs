@@ -23,6 +23,8 @@ namespace Kalkulator1
             raportPanel.Visible = false;
             wait.setWaitPanel("Trwa ładowanie komisji", "Proszę czekać");
             wait.setVisible(true);
+            personList.RowsAdded -= new DataGridViewRowsAddedEventHandler(dataGridView1_RowsAdded);
+            personList.UserAddedRow -= new DataGridViewRowEventHandler(DataGridView1_UserAddedRow);
 
                 try
                 {
@@ -344,8 +346,8 @@ namespace Kalkulator1
                     
                     personList.Visible = true;
 
-                    // The handlers are attached only after the grid is filled, so binding and
-                    // attribute restoration do not run them. Each call adds them again.
+                    // The handlers are attached only after the grid is filled, and detached at the
+                    // start of each call, so binding and attribute restoration do not run them.
                     personList.RowsAdded += new DataGridViewRowsAddedEventHandler(dataGridView1_RowsAdded);
 
                     personList.UserAddedRow += new DataGridViewRowEventHandler(DataGridView1_UserAddedRow);

@@ -18,11 +18,11 @@ namespace Kalkulator1
             wait.setWaitPanel("Trwa ładowanie definicji walidacji", "Proszę czekać");
             try
             {
-                // If the document has no /validate_info node, this returns null and the foreach
+                // If the document has no /validate_info node, this returns null and SelectNodes
                 // throws NullReferenceException. The catch below reports that as a different XML
-                // having been supplied.
+                // having been supplied. Only element children are rules; comments are skipped.
                 XmlNode validateInfo = this.validateDefinition.SelectSingleNode("/validate_info");
-                foreach (XmlNode validateNode in validateInfo)
+                foreach (XmlNode validateNode in validateInfo.SelectNodes("*"))
                 {
                     string leftItem = "";
                     string rightItem = "";
@@ -886,6 +886,7 @@ namespace Kalkulator1
                 this.Form1panel.Visible = false;
                 this.Form2panel.Visible = false;
                 this.committeePanel.Visible = false;
+                this.signPanel.Visible = false;
                 this.SummationPanel.Visible = true;
                 this.protocolForm2.BackColor = SystemColors.Control;
                 this.protocolForm1.BackColor = SystemColors.Control;

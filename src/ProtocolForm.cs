@@ -264,8 +264,8 @@ namespace Kalkulator1
             }
 
             form.wait.setWaitPanel("Trwa otwieranie formularza protokołu - wczytywanie danych", "Proszę czekać");
-            // Only malformed XML is caught: the user is shown a message and the file counts as
-            // not fetched, so the form closes below.
+            // Malformed XML is caught: the user is shown a message and the file counts as not
+            // fetched, so the form closes below. A save name of too few parts does the same.
             try //prevent when xml exception
             {
                 this.header = new XmlDocument();
@@ -343,7 +343,7 @@ namespace Kalkulator1
                 // The save path's file name must split on '-' into at least six parts. Part 1
                 // carries "Jns", part 2 "Obw", part 3 "Inst" and part 4 the inst_jns number, and
                 // part 5 carries "Okr" and ".xml". Fewer parts throw IndexOutOfRangeException,
-                // which the XmlException handler does not catch.
+                // which is caught below like a klk file that was not fetched.
                 string Jns = xsplit[1].Replace("Jns", ""); //numer jednostki
                 string inst = xsplit[3].Replace("Inst", ""); //typ komisji
                 string Obwod = xsplit[2].Replace("Obw", "");
@@ -599,6 +599,10 @@ namespace Kalkulator1
             catch (XmlException e)
             {
                 MessageBox.Show("Nieprawidłowy XML: " + e.Message, "Błąd");
+                isKLK = false;
+            }
+            catch (IndexOutOfRangeException)
+            {
                 isKLK = false;
             }
 

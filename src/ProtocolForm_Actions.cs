@@ -54,13 +54,14 @@ namespace Kalkulator1
                         wait.setWaitPanel("Trwa importowanie protokołu", "Proszę czekać");
                         wait.setVisible(true);
                         string output = "";
-                        // The raw text is kept in output. It is written unchanged later, either to
-                        // a separate file or over savePath.
-                        StreamReader sr = new StreamReader(filename);
-                        output = sr.ReadToEnd();
-                        sr.Close();
                         try
                         {
+                            // The raw text is kept in output. It is written unchanged later, either
+                            // to a separate file or over savePath. A file that cannot be read goes
+                            // to the catch below like an invalid one.
+                            StreamReader sr = new StreamReader(filename);
+                            output = sr.ReadToEnd();
+                            sr.Close();
                             // Sprawdzenie czy importowany plik dotyczy innego protokołu, 
                             // jeżeli tak to zapisywany jest plik pod oddzielną nazwą
 
@@ -235,9 +236,9 @@ namespace Kalkulator1
                                     string name = path + "\\saves\\" + importFileName;
                                     string dir = path + "\\saves";
                                     // Counts existing saves that start with the same name and end
-                                    // in ".crt". With two such files the new save gets the suffix
+                                    // in ".xml". With two such files the new save gets the suffix
                                     // " 3".
-                                    int files = Directory.GetFiles(dir, importFileName + "*.crt").Length;
+                                    int files = Directory.GetFiles(dir, importFileName + "*.xml").Length;
                                     if (files > 0)
                                     {
                                         name = name + " " + (files + 1).ToString();
@@ -458,7 +459,6 @@ namespace Kalkulator1
                             sw.Write(output);
                             sw.Close();
                         }
-                        wait.setVisible(false);
                     }
                     catch (System.UnauthorizedAccessException ex)
                     {
@@ -466,6 +466,7 @@ namespace Kalkulator1
                         // in this method.
                         MessageBox.Show("Nie jestes uprawniony do zapisania pliku we wskazanym miejscu", "Uwaga");
                     }
+                    wait.setVisible(false);
 
                 }
             }

@@ -177,6 +177,24 @@ namespace Kalkulator1.Tests
             });
         }
 
+        [Fact]
+        public void DeputyLeadsWithoutTheChairAndTheCommitteeFileAttributesAreSavedAsGiven()
+        {
+            Ui.Open(form =>
+            {
+                Ui.ToCommittee(form);
+                ((XmlDocument)Ui.Get(form, "committee")).DocumentElement.SetAttribute("nazwa", "OKW \"Nr 1\" <A & B>");
+                DataGridView grid = Ui.Find<DataGridView>(form, "personList");
+                grid.Rows[1].Cells["action3"].Value = true;
+                grid.Rows[2].Cells["action3"].Value = true;
+                next(form);
+                Assert.True(Ui.Find<Panel>(form, "signPanel").Visible, string.Join(" | ", committeeErrors(form)));
+                Assert.Equal("Z", Ui.Get(form, "zORp"));
+                Assert.Empty(((Kalkulator1.validation.SOLLATECErrorProvider)Ui.Get(form, "errorProvider1")).getErrors());
+                Assert.Equal("OKW \"Nr 1\" <A & B>", Ui.Saved().SelectSingleNode("/save/komisja_sklad/@nazwa").Value);
+            });
+        }
+
         private static void next(ProtocolForm form)
         {
             Ui.Find<Button>(form, "buttonNext").PerformClick();

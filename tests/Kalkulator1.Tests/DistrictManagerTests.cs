@@ -70,6 +70,19 @@ namespace Kalkulator1.Tests
         }
 
         [Fact]
+        public void ExportChecksTheSecondEntryAsTheFirst()
+        {
+            Ui.Open(form =>
+            {
+                Ui.Fill(form, "Form1panel");
+                Ui.Next(form);
+                Ui.Fill(form, "Form2panel", "field_1_1", "5001");
+                run<Eksport>(form, "eksportujZSieciToolStripMenuItem", Address, "cancel");
+                Assert.Contains("SNT01", Ui.Saved().SelectSingleNode("/save/hardError/step2_field_1_1").InnerXml);
+            });
+        }
+
+        [Fact]
         public void ImportFromAManagerThatDoesNotAnswerOrHoldsNothingChangesNothing()
         {
             DistrictManagerServer manager = new DistrictManagerServer();

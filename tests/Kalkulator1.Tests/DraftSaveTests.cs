@@ -21,6 +21,7 @@ namespace Kalkulator1.Tests
             {
                 Button next = Ui.Find<Button>(form, "buttonNext");
                 Ui.Find<TextBox>(form, "siedziba").Text = "Sala 2";
+                Ui.Find<MaskedTextBox>(form, "dataGlos").Text = "08-04-2024";
                 Ui.Fill(form, "Form1panel");
                 next.PerformClick();
                 Ui.Fill(form, "Form2panel", "field_1_1", "99");
@@ -32,6 +33,8 @@ namespace Kalkulator1.Tests
             Ui.Open(form =>
             {
                 Assert.Equal("Sala 2", Ui.Find<TextBox>(form, "siedziba").Text);
+                // Not the definition's default date.
+                Assert.Equal("08-04-2024", Ui.Find<MaskedTextBox>(form, "dataGlos").Text);
                 Panel step1 = Ui.Find<Panel>(form, "Form1panel");
                 Assert.Equal("100", step1.Controls["field_1_1"].Text);
                 Assert.Equal("15", step1.Controls["Kandydtat2_2"].Text);

@@ -101,6 +101,13 @@ namespace Kalkulator1.Tests
                 menu(form, "importujToolStripMenuItem", Folder + "other.xml");
                 Assert.StartsWith("Zaimportowany plik dotyczy innego protokołu (TEST2024-120101-1-RDA-2-1).", Ui.Messages.Last());
                 Assert.Equal(text, File.ReadAllText(Ui.WorkPath + "/saves/TEST2024-120101-1-RDA-2-1.xml"));
+                // Imported again, it is kept beside the first import.
+                File.WriteAllText(Folder + "other.xml", text.Replace("<field_1_1>", "<field_1_1>7"));
+                Ui.Replies.Enqueue(DialogResult.Yes);
+                Ui.Replies.Enqueue(DialogResult.No);
+                menu(form, "importujToolStripMenuItem", Folder + "other.xml");
+                Assert.Equal(text, File.ReadAllText(Ui.WorkPath + "/saves/TEST2024-120101-1-RDA-2-1.xml"));
+                Assert.Contains("<field_1_1>7", File.ReadAllText(Ui.WorkPath + "/saves/TEST2024-120101-1-RDA-2-1 2.xml"));
                 Assert.Contains("<instJNS>1</instJNS>", File.ReadAllText(Ui.SavePath));
             });
         }
@@ -114,16 +121,21 @@ namespace Kalkulator1.Tests
                 File.WriteAllText(Folder + "circuit.xml", text.Replace("<nrObwodu>1</nrObwodu>", "<nrObwodu>2</nrObwodu>"));
                 File.WriteAllText(Folder + "jns.xml", text.Replace("<jns_kod>120101</jns_kod>", "<jns_kod>120102</jns_kod>"));
                 File.WriteAllText(Folder + "text.xml", "to nie jest protokół");
-                foreach (string file in new[] { null, (string)Ui.Get(form, "savePath"), Folder + "circuit.xml", Folder + "jns.xml", Folder + "text.xml" })
+                File.WriteAllText(Folder + "locked.xml", text);
+                using (new FileStream(Folder + "locked.xml", FileMode.Open, FileAccess.ReadWrite, FileShare.None))
                 {
-                    Ui.Replies.Enqueue(DialogResult.Yes);
-                    menu(form, "importujToolStripMenuItem", file);
+                    foreach (string file in new[] { null, (string)Ui.Get(form, "savePath"), Folder + "circuit.xml", Folder + "jns.xml", Folder + "text.xml", Folder + "locked.xml" })
+                    {
+                        Ui.Replies.Enqueue(DialogResult.Yes);
+                        menu(form, "importujToolStripMenuItem", file);
+                    }
                 }
                 Assert.Equal(new[] { "Importowany plik jest pusty. Protokól nie został zaimportowany",
                     "Protokól nie został zaimportowany. Probowano zaimportowac ten sam protokół",
                     "Nie można zaimportować protokołu, ponieważ licencja nie ma do niego uprawnień",
                     "Nie można zaimportować protokołu, ponieważ licencja nie ma do niego uprawnień",
-                    "Importowany plik jest nieprawidłowy." }, Ui.Messages.Where(m => !m.StartsWith("Import protokołu")));
+                    "Importowany plik jest nieprawidłowy.", "Importowany plik jest nieprawidłowy." }, Ui.Messages.Where(m => !m.StartsWith("Import protokołu")));
+                Assert.False(((Kalkulator1.AdditionalClass.WaitPanel)Ui.Get(form, "wait")).getPanel().Visible);
                 Assert.Equal(text, File.ReadAllText(Ui.SavePath));
             });
         }

@@ -118,6 +118,22 @@ namespace Kalkulator1.Tests
         }
 
         [Fact]
+        public void TitleWithoutBoldCommentedRulesAndAListOutOfTheRunningOpen()
+        {
+            write("TEST2024-RDA.xml", "TEST2024-RDA.xml", "<title bold=\"true\">PROTOKÓŁ", "<title>PROTOKÓŁ");
+            write("TEST2024-RDA_Walidacja.xml", "TEST2024-RDA_Walidacja.xml", "<validate type=\"miekki\"", "<!-- miękka --><validate type=\"miekki\"");
+            write("TEST2024-RDA-120101-1.xml", "TEST2024-RDA-120101-1.xml", "<lista nr=\"1\"", "<lista lista_status=\"U\"><kandydat id=\"K01\" status=\"S\"/></lista><lista nr=\"1\"");
+
+            Assert.True(open(Ui.SaveName, Ui.OU, form =>
+            {
+                Assert.Contains(Ui.Find<Panel>(form, "protocolHeader").Controls.OfType<Label>(), l => l.Text.StartsWith("PROTOKÓŁ"));
+                Assert.Equal(new[] { "W01", "W02", "W03" }, ((List<ValidationPatern>)Ui.Get(form, "lastValidators")).Select(r => r.getId()));
+                Assert.Equal("<KandydtatS0_1 id_kand=\"K01\">X</KandydtatS0_1>", Ui.Get(form, "xmlKandydaci"));
+                Assert.True(Ui.Find<Panel>(form, "Form1panel").Controls.ContainsKey("Kandydtat2_3"));
+            }), string.Join(" | ", Ui.Messages));
+        }
+
+        [Fact]
         public void SaveNamedOtherThanItsHeaderIsMovedAndOpensFromThere()
         {
             Assert.True(open("TEST2024-120101-1-RDA-01-1.xml", Ui.OU, form =>
@@ -128,6 +144,11 @@ namespace Kalkulator1.Tests
             Assert.Contains("Protokół został przeniesiony do pliku: " + Ui.SaveName, Ui.Messages);
             Assert.True(File.Exists(Ui.SavePath));
             Assert.False(File.Exists(Ui.WorkPath + "/saves/TEST2024-120101-1-RDA-01-1.xml"));
+
+            // Moved to a unit with no campaign header, its files are missing and it closes.
+            Assert.False(open(Ui.SaveName, "TEST2024-120102-A", saveXml: save.Replace("120101", "120102")));
+            Assert.Contains("Protokół został przeniesiony do pliku: TEST2024-120102-1-RDA-1-1.xml", Ui.Messages);
+            Assert.Contains("Nie pobrano wszystkich plików klk.", Ui.Messages);
         }
     }
 }

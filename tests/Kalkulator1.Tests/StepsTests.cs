@@ -49,6 +49,8 @@ namespace Kalkulator1.Tests
             Ui.Open(form =>
             {
                 Assert.Equal("120101", Ui.Find<Control>(form, "jns_kod").Text);
+                // A click on the form itself is no step.
+                Ui.Call(form, "OnClick", System.EventArgs.Empty);
                 Ui.Fill(form, "Form1panel");
                 next(form);
                 Panel step2 = Ui.Find<Panel>(form, "Form2panel");
@@ -78,12 +80,14 @@ namespace Kalkulator1.Tests
         [InlineData("field_1_1", "", "ErrorNull", "Pole wymagane")]
         [InlineData("field_1_2", "8o", "ErrorType", "Dozwolone tylko cyfry (liczby nie ujemne)")]
         [InlineData("field_1_1", "5001", "SNT01", "Wartość powinna mieścić się w przedziale <0, 5000>")]
+        [InlineData("field_1_1", "99999999999", "SNT01", "Wartość jest za duża")]
         [InlineData("field_1_2", "101", "W01", "Liczba wyborców, którym wydano karty (pkt 2), nie może być większa od liczby uprawnionych (pkt 1).")]
         public void StepOneErrorIsListedAndHoldsTheStep(string field, string value, string key, string message)
         {
             Ui.Open(form =>
             {
                 Panel step1 = Ui.Fill(form, "Form1panel", field, value);
+                Ui.Call(step1.Controls[field], "OnValidated", System.EventArgs.Empty);
                 next(form);
                 Assert.True(step1.Visible);
                 Assert.False(Ui.Find<Panel>(form, "Form2panel").Visible);
