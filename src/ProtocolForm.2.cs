@@ -78,7 +78,7 @@ namespace Kalkulator1
                     xmlBody = xmlBody + "<nrOkregu>" + okr + "</nrOkregu>";
                 }
                 xmlBody = xmlBody + "<KalVersion>" + version.ToString() + "</KalVersion>";
-                xmlBody = xmlBody + "<system>" + System.Environment.OSVersion.VersionString.ToString() + "</system>";
+                xmlBody = xmlBody + "<system>" + System.Environment.OSVersion.VersionString + "</system>";
 
                 // Records the version attribute of each definition file used, so a later reader
                 // can tell which definitions the counts were entered against. The candidates and

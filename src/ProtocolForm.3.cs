@@ -78,7 +78,7 @@ namespace Kalkulator1
                     xml += "<nrOkregu>" + okreg + "</nrOkregu>";
                 }
                 xml += "<KalVersion>" + this.version.ToString() + "</KalVersion>";
-                xml += "<system>" + Environment.OSVersion.VersionString.ToString() + "</system>";
+                xml += "<system>" + Environment.OSVersion.VersionString + "</system>";
                 xml += "<defklk>";
 
                 XmlNode root;
@@ -183,10 +183,10 @@ namespace Kalkulator1
                     xml += "</form>";
 
                     xml += "<komisja_sklad";
-                    XmlNode doc_radny = committee.SelectSingleNode("/komisja_sklad");
+                    XmlNode committeeNode = committee.SelectSingleNode("/komisja_sklad");
                     // The root attributes of the committee definition are copied to the saved
                     // element, with the values escaped.
-                    foreach (XmlAttribute attr in doc_radny.Attributes)
+                    foreach (XmlAttribute attr in committeeNode.Attributes)
                     {
                         xml += " " + attr.Name + "=\"" + escapeXml(attr.Value) + "\"";
                     }

@@ -27,20 +27,20 @@ namespace Kalkulator1
             wait.setVisible(true);
             try
             {
-                string c = "<?xml version=\"1.0\"?>";
-                c += "<save>";
-                c = c + "<step>" + step + "</step>";
+                string xml = "<?xml version=\"1.0\"?>";
+                xml += "<save>";
+                xml = xml + "<step>" + step + "</step>";
 
                 //zapis headera protokołu
-                c += "<header>";
-                c = c + "<id_intytucji>" + instId + "</id_intytucji>";
-                c = c + "<id_okregu>" + okregId + "</id_okregu>";
-                c = c + "<instJNS>" + instJNS + "</instJNS>";
+                xml += "<header>";
+                xml = xml + "<id_intytucji>" + instId + "</id_intytucji>";
+                xml = xml + "<id_okregu>" + okregId + "</id_okregu>";
+                xml = xml + "<instJNS>" + instJNS + "</instJNS>";
                 foreach (Control control in protocolHeader.Controls)
                 {
                     if ((control is TextBox) || (control is MaskedTextBox))
                     {
-                        c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                        xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                     }
                 }
 
@@ -48,39 +48,39 @@ namespace Kalkulator1
                 // constituency numbers. With exactly six parts the fixed positions 2, 3 and 5 are
                 // used. Otherwise the parts are counted from the end, so hyphens earlier in the
                 // path do not shift them.
-                string[] sss = savePath.Split(new char[] { '-' });
-                // Example: "a-b-Obw12-InstWBP-x-Okr3.xml" gives nrAOkregu "12", instytucja "WBP"
+                string[] splitedProtocolName = savePath.Split(new char[] { '-' });
+                // Example: "a-b-Obw12-InstWBP-x-Okr3.xml" gives nrObwodu "12", instytucja "WBP"
                 // and nrOkregu "3".
-                string nrAOkregu;
+                string nrObwodu;
                 string instytucja;
                 string nrOkregu;
 
-                if (sss.Length == 6)
+                if (splitedProtocolName.Length == 6)
                 {
-                    nrAOkregu = sss[2].Replace("Obw", "");
-                    instytucja = sss[3].Replace("Inst", "");
-                    nrOkregu = sss[5].Replace("Okr", "");
+                    nrObwodu = splitedProtocolName[2].Replace("Obw", "");
+                    instytucja = splitedProtocolName[3].Replace("Inst", "");
+                    nrOkregu = splitedProtocolName[5].Replace("Okr", "");
 
                     nrOkregu = nrOkregu.Replace(".xml", "");
                 }
                 else
                 {
-                    nrAOkregu = sss[sss.Length - 4].Replace("Obw", "");
-                    instytucja = sss[sss.Length - 3].Replace("Inst", "");
-                    nrOkregu = sss[sss.Length - 1].Replace("Okr", "");
+                    nrObwodu = splitedProtocolName[splitedProtocolName.Length - 4].Replace("Obw", "");
+                    instytucja = splitedProtocolName[splitedProtocolName.Length - 3].Replace("Inst", "");
+                    nrOkregu = splitedProtocolName[splitedProtocolName.Length - 1].Replace("Okr", "");
                     nrOkregu = nrOkregu.Replace(".xml", "");
                 }
 
                 // The constituency number is written only for the WBP and WBP_1 institution types.
                 if (instytucja == "WBP" || instytucja == "WBP_1")
                 {
-                    c += "<nrOkregu>" + nrOkregu + "</nrOkregu>";
+                    xml += "<nrOkregu>" + nrOkregu + "</nrOkregu>";
 
                 }
-                c += "<KalVersion>" + version + "</KalVersion>";
-                c += "<system>" + Environment.OSVersion.VersionString + "</system>";
+                xml += "<KalVersion>" + version + "</KalVersion>";
+                xml += "<system>" + Environment.OSVersion.VersionString + "</system>";
                 //zapis wersji slownika
-                c += "<defklk>";
+                xml += "<defklk>";
                 {
                     // A missing version attribute is stored as an empty data_wersji. A missing
                     // root node makes node null, and the exception ends up in the general catch
@@ -92,7 +92,7 @@ namespace Kalkulator1
                     {
                         data_wersji = wersja.Value;
                     }
-                    c = c + "<klk name=\"" + protocolDefinitionName + "\" data_wersji=\"" + data_wersji + "\"/>";
+                    xml = xml + "<klk name=\"" + protocolDefinitionName + "\" data_wersji=\"" + data_wersji + "\"/>";
                 }
 
                 {
@@ -103,7 +103,7 @@ namespace Kalkulator1
                     {
                         data_wersji = wersja.Value;
                     }
-                    c = c + "<klk name=\"" + committeeName + "\" data_wersji=\"" + data_wersji + "\"/>";
+                    xml = xml + "<klk name=\"" + committeeName + "\" data_wersji=\"" + data_wersji + "\"/>";
                 }
                 {
                     XmlNode node = validateDefinition.SelectSingleNode("/validate_info");
@@ -113,7 +113,7 @@ namespace Kalkulator1
                     {
                         data_wersji = wersja.Value;
                     }
-                    c = c + "<klk name=\"" + validateDefinitionName + "\" data_wersji=\"" + data_wersji + "\"/>";
+                    xml = xml + "<klk name=\"" + validateDefinitionName + "\" data_wersji=\"" + data_wersji + "\"/>";
                 }
                 {
                     // The candidate list keeps its version in data_aktualizacji, not data_wersji.
@@ -124,7 +124,7 @@ namespace Kalkulator1
                     {
                         data_wersji = wersja.Value;
                     }
-                    c = c + "<klk name=\"" + candidatesName + "\" data_wersji=\"" + data_wersji + "\"/>";
+                    xml = xml + "<klk name=\"" + candidatesName + "\" data_wersji=\"" + data_wersji + "\"/>";
                 }
                 {
                     // The header dictionary uses the hyphenated attribute name
@@ -136,14 +136,14 @@ namespace Kalkulator1
                     {
                         data_wersji = wersja.Value;
                     }
-                    c = c + "<klk name=\"" + headerName + "\" data_wersji=\"" + data_wersji + "\"/>";
+                    xml = xml + "<klk name=\"" + headerName + "\" data_wersji=\"" + data_wersji + "\"/>";
                 }
-                c += "</defklk>";
-                c += "</header>";
+                xml += "</defklk>";
+                xml += "</header>";
 
                 if (step == 0 || step == 4)
                 {
-                    c += "<form>";
+                    xml += "<form>";
                     //save form
                     foreach (Control control in SummationPanel.Controls)
                     {
@@ -153,100 +153,100 @@ namespace Kalkulator1
                             // id looked up by the control name in candidatesRule.
                             if (System.Text.RegularExpressions.Regex.IsMatch(control.Name, @"^Kandydtat"))
                             {
-                                c = c + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                             else
                             {
-                                c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                         }
                     }
-                    c = c + "<skresleni>" + xmlKandydaci + "</skresleni>";
-                    c += "</form>";
+                    xml = xml + "<skresleni>" + xmlKandydaci + "</skresleni>";
+                    xml += "</form>";
 
                     //save committee
-                    c += "<komisja_sklad";
+                    xml += "<komisja_sklad";
                     // The committee element copies every attribute of the loaded committee root,
                     // so a reader sees the same attributes it was given.
                     XmlNode committee_attributes = committee.SelectSingleNode("/komisja_sklad");
                     foreach (XmlAttribute attribute in committee_attributes.Attributes)
                     {
-                        c = c + " " + attribute.Name + "=\"" + escapeXml(attribute.Value) + "\"";
+                        xml = xml + " " + attribute.Name + "=\"" + escapeXml(attribute.Value) + "\"";
                     }
-                    c += ">";
+                    xml += ">";
                     // The last grid row is left out; in a DataGridView that allows adding rows,
                     // that row is the empty entry row.
                     for (int i = 0; i < personList.Rows.Count - 1; i++)
                     {
-                        c += "<osoba";
+                        xml += "<osoba";
                         if (personList.Rows[i].Cells["Imię"] != null && personList.Rows[i].Cells["Imię"].Value != null)
                         {
                             // Names are URL-encoded while the function is XML-escaped, so a reader
                             // has to decode the two differently.
-                            c = c + " imie=\"" + HttpUtility.UrlEncode(personList.Rows[i].Cells["Imię"].Value.ToString()) + "\"";
+                            xml = xml + " imie=\"" + HttpUtility.UrlEncode(personList.Rows[i].Cells["Imię"].Value.ToString()) + "\"";
                         }
                         else
                         {
-                            c += " imie=\"\"";
+                            xml += " imie=\"\"";
                         }
                         if (personList.Rows[i].Cells["Drugie imię"] != null && personList.Rows[i].Cells["Drugie imię"].Value != null)
                         {
-                            c = c + " imie2=\"" + HttpUtility.UrlEncode(personList.Rows[i].Cells["Drugie imię"].Value.ToString()) + "\"";
+                            xml = xml + " imie2=\"" + HttpUtility.UrlEncode(personList.Rows[i].Cells["Drugie imię"].Value.ToString()) + "\"";
                         }
                         else
                         {
-                            c += " imie2=\"\"";
+                            xml += " imie2=\"\"";
                         }
                         if (personList.Rows[i].Cells["Nazwisko"] != null && personList.Rows[i].Cells["Nazwisko"].Value != null)
                         {
-                            c = c + " nazwisko=\"" + HttpUtility.UrlEncode(personList.Rows[i].Cells["Nazwisko"].Value.ToString()) + "\"";
+                            xml = xml + " nazwisko=\"" + HttpUtility.UrlEncode(personList.Rows[i].Cells["Nazwisko"].Value.ToString()) + "\"";
                         }
                         else
                         {
-                            c += " nazwisko=\"\"";
+                            xml += " nazwisko=\"\"";
                         }
                         if (personList.Rows[i].Cells["Funkcja"] != null && personList.Rows[i].Cells["Funkcja"].Value != null)
                         {
-                            c = c + " funkcja=\"" + escapeXml(personList.Rows[i].Cells["Funkcja"].Value.ToString()) + "\"";
+                            xml = xml + " funkcja=\"" + escapeXml(personList.Rows[i].Cells["Funkcja"].Value.ToString()) + "\"";
                         }
                         else
                         {
-                            c += " funkcja=\"\"";
+                            xml += " funkcja=\"\"";
                         }
                         // A member with no value in the presence column is saved as not present.
                         if (personList.Rows[i].Cells["action3"].Value != null)
                         {
-                            c = c + " obecny=\"" + personList.Rows[i].Cells["action3"].Value + "\"";
+                            xml = xml + " obecny=\"" + personList.Rows[i].Cells["action3"].Value + "\"";
                         }
                         else
                         {
-                            c += " obecny=\"False\"";
+                            xml += " obecny=\"False\"";
                         }
-                        c += "/>";
+                        xml += "/>";
                     }
-                    c += "</komisja_sklad>";
+                    xml += "</komisja_sklad>";
                     // Only the signed protocol gets the podpisany status and the bar code.
                     if(step==0)
                     {
-                        c += "<status>podpisany</status>";
-                        c = c + "<codeBar><code>" + codeBarCode + "</code><id>" + codeBarText + "</id></codeBar>";
+                        xml += "<status>podpisany</status>";
+                        xml = xml + "<codeBar><code>" + codeBarCode + "</code><id>" + codeBarText + "</id></codeBar>";
                     }
                    if(step==4)
                     {
-                        c += "<status>roboczy</status>";
+                        xml += "<status>roboczy</status>";
                     }
                     // The hard warning code is written only when one is set. It is written for
                     // steps 0 and 4 here and for step 3 below.
                     if(codeWarning!="")
                     {
-                        c = c + "<hardWarningCode>" + codeWarning + "</hardWarningCode>";
+                        xml = xml + "<hardWarningCode>" + codeWarning + "</hardWarningCode>";
                     }
                 }
                 // Each later draft step repeats the earlier panels, so one file always holds every
                 // panel filled so far.
                 if(step==1)
                 {
-                    c += "<step1>";
+                    xml += "<step1>";
                     //save form
                     foreach (Control control in Form1panel.Controls)
                     {
@@ -254,21 +254,21 @@ namespace Kalkulator1
                         {
                             if (System.Text.RegularExpressions.Regex.IsMatch(control.Name, "^Kandydtat"))
                             {
-                                c = c + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                             else
                             {
-                                c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                         }
                     }
-                    c = c + "<skresleni>" + xmlKandydaci + "</skresleni>";
-                    c += "</step1>";
-                    c += " <status>roboczy</status>";
+                    xml = xml + "<skresleni>" + xmlKandydaci + "</skresleni>";
+                    xml += "</step1>";
+                    xml += " <status>roboczy</status>";
                 }
                 if (step == 2)
                 {
-                    c += "<step1>";
+                    xml += "<step1>";
                     //save form
                     foreach (Control control in Form1panel.Controls)
                     {
@@ -276,17 +276,17 @@ namespace Kalkulator1
                         {
                             if (System.Text.RegularExpressions.Regex.IsMatch(control.Name, "^Kandydtat"))
                             {
-                                c = c + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                             else
                             {
-                                c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                         }
                     }
-                    c = c + "<skresleni>" + xmlKandydaci + "</skresleni>";
-                    c += "</step1>"; 
-                    c += "<step2>";
+                    xml = xml + "<skresleni>" + xmlKandydaci + "</skresleni>";
+                    xml += "</step1>"; 
+                    xml += "<step2>";
                     //save form
                     foreach (Control control in Form2panel.Controls)
                     {
@@ -294,21 +294,21 @@ namespace Kalkulator1
                         {
                             if (System.Text.RegularExpressions.Regex.IsMatch(control.Name, "^Kandydtat"))
                             {
-                                c = c + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\" >" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\" >" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                             else
                             {
-                                c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                         }
                     }
-                    c = c + "<skresleni>" + xmlKandydaci + "</skresleni>";
-                    c += "</step2>";
-                    c += "<status>roboczy</status>";
+                    xml = xml + "<skresleni>" + xmlKandydaci + "</skresleni>";
+                    xml += "</step2>";
+                    xml += "<status>roboczy</status>";
                 }
                 if (step == 3)
                 {
-                    c += "<step1>";
+                    xml += "<step1>";
                     //save form
                     foreach (Control control in Form1panel.Controls)
                     {
@@ -316,18 +316,18 @@ namespace Kalkulator1
                         {
                             if (System.Text.RegularExpressions.Regex.IsMatch(control.Name, "^Kandydtat"))
                             {
-                                c = c + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                             else
                             {
-                                c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                         }
                     }
-                    c = c + "<skresleni>" + xmlKandydaci + "</skresleni>";
-                    c += "</step1>";
+                    xml = xml + "<skresleni>" + xmlKandydaci + "</skresleni>";
+                    xml += "</step1>";
 
-                    c += "<step2>";
+                    xml += "<step2>";
                     //save form
                     foreach (Control control in Form2panel.Controls)
                     {
@@ -335,17 +335,17 @@ namespace Kalkulator1
                         {
                             if (System.Text.RegularExpressions.Regex.IsMatch(control.Name, "^Kandydtat"))
                             {
-                                c = c + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\" >" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\" >" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                             else
                             {
-                                c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                         }
                     }
-                    c = c + "<skresleni>" + xmlKandydaci + "</skresleni>";
-                    c += "</step2>";
-                    c += "<step3>";
+                    xml = xml + "<skresleni>" + xmlKandydaci + "</skresleni>";
+                    xml += "</step2>";
+                    xml += "<step3>";
 
                     //save form
                     foreach (Control control in SummationPanel.Controls)
@@ -354,44 +354,44 @@ namespace Kalkulator1
                         {
                             if (System.Text.RegularExpressions.Regex.IsMatch(control.Name, "^Kandydtat"))
                             {
-                                c = c + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\" >" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + " id_kand=\"" + candidatesRule[control.Name] + "\" >" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                             else
                             {
-                                c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                                xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                             }
                         }
                     }
-                    c = c + "<skresleni>" + xmlKandydaci + "</skresleni>";
-                    c += "</step3>";
-                    c += "<status>roboczy</status>";
+                    xml = xml + "<skresleni>" + xmlKandydaci + "</skresleni>";
+                    xml += "</step3>";
+                    xml += "<status>roboczy</status>";
                     if (codeWarning != "")
                     {
-                        c = c + "<hardWarningCode>" + codeWarning + "</hardWarningCode>";
+                        xml = xml + "<hardWarningCode>" + codeWarning + "</hardWarningCode>";
                     }
                 }
                 //zapis raportu
                 if (step == 0 || step == 4 || step == 3)
                 {
-                    c += "<report>";
+                    xml += "<report>";
                     foreach (Control control in raportPanel.Controls)
                     {
                         if ((control is TextBox) || (control is MaskedTextBox))
                         {
-                            c = c + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
+                            xml = xml + "<" + control.Name + ">" + escapeXml(control.Text) + "</" + control.Name + ">";
                         }
                     }
-                    c += "</report>";
+                    xml += "</report>";
                 }
                 //save errors
-                c += errors;
+                xml += errors;
 
-                c += "</save>";
+                xml += "</save>";
                 // The file is opened only after the whole string is built, so an exception earlier
                 // leaves any existing file untouched. The false argument overwrites rather than
                 // appends.
                 StreamWriter sw = new StreamWriter(savePath, false);
-                sw.Write(c);
+                sw.Write(xml);
                 sw.Close();
 
             }
@@ -480,7 +480,7 @@ namespace Kalkulator1
         {
             if (refocusing) return;
             lastControl = sender as Control;
-            if((sender as Control).Text == "")
+            if(lastControl.Text == "")
             {
                 refocusing = true;
                 ActiveControl = lastControl;

@@ -338,8 +338,7 @@ namespace Kalkulator1
                 }
                 //zmiana 03.2015
                 string[] split = savePath.Split('\\');
-                string Xml = split[split.Length - 1];
-                string[] xsplit = Xml.Split('-');
+                string[] xsplit = split[split.Length - 1].Split('-');
                 // The save path's file name must split on '-' into at least six parts. Part 1
                 // carries "Jns", part 2 "Obw", part 3 "Inst" and part 4 the inst_jns number, and
                 // part 5 carries "Okr" and ".xml". Fewer parts throw IndexOutOfRangeException,
