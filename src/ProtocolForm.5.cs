@@ -39,7 +39,7 @@ namespace Kalkulator1
                 // NullReferenceException, which is reported as a wrong header. A missing
                 // "data-ost-aktualizacji" attribute only leaves dataAktualizacjiNode null.
                 XmlNode protocolNode = protocolDefinition.SelectSingleNode("/protokol_info");
-                XmlNode obwNode = header.SelectSingleNode("/akcja_wyborcza/jns");
+                XmlNode jnsNode = header.SelectSingleNode("/akcja_wyborcza/jns");
                 int left = 0;
                 int top = 0;
 
@@ -55,8 +55,8 @@ namespace Kalkulator1
                 // "3.xml" before the cleanup below. A name with fewer than six dash-separated
                 // parts throws IndexOutOfRangeException, and neither catch clause below handles
                 // that type.
-                String[] dd = savePath.Split('\\');
-                String pathString = dd[dd.Length - 1];
+                String[] pathSegments = savePath.Split('\\');
+                String pathString = pathSegments[pathSegments.Length - 1];
                 String[] parts = pathString.Split('-');
                 jns = parts[1].Replace("Jns", "");
                 obwod = parts[2].Replace("Obw", "");
@@ -82,16 +82,16 @@ namespace Kalkulator1
                 // "kod", "inst_jns" or "id" throws NullReferenceException. That exception lands in
                 // the "wrong header" handler. When several nodes match, the last match wins for
                 // instId and okregId.
-                foreach (XmlNode jnsNode in obwNode)
+                foreach (XmlNode obwNode in jnsNode)
                 {
 
 
                     // The matches compare strings exactly, so "04" and "4" count as different
                     // numbers. The obwod, inst and okreg values taken from the file name must be
                     // spelled the way they appear in the XML.
-                    if (jnsNode.Attributes["nr"].InnerText == obwod)
+                    if (obwNode.Attributes["nr"].InnerText == obwod)
                     {
-                        foreach (XmlNode obwInstNode in jnsNode)
+                        foreach (XmlNode obwInstNode in obwNode)
                         {
 
                             if (obwInstNode.Attributes["kod"].InnerText == inst && obwInstNode.Attributes["inst_jns"].InnerText == instJNS)
@@ -119,8 +119,7 @@ namespace Kalkulator1
                 foreach (XmlNode pageDef in protocolNode)
                 {
                  
-                    XmlNode pageNode = pageDef.Attributes.GetNamedItem("type");
-                    if (pageNode.Value == "header")
+                    if (pageDef.Attributes.GetNamedItem("type").Value == "header")
                     {
                         foreach (XmlNode mainNode in pageDef)
                         {
@@ -136,11 +135,11 @@ namespace Kalkulator1
                                     label.Text = definitionNode.InnerText;
                                     label.AutoSize = true;
                                     label.MaximumSize = new Size(width, 0);
-                                    label.Font = new Font(myfont, (float)10);
+                                    label.Font = new Font(myfont, 10f);
                                     label.Padding = new Padding(10, 0, 10, 0);
                                     if (boldAttr != null && boldAttr.Value == "true")
                                     {
-                                        label.Font = new Font(myfont, (float)10, FontStyle.Bold);
+                                        label.Font = new Font(myfont, 10f, FontStyle.Bold);
 
                                     }
                                     label.Location = new Point(left, top);
@@ -177,7 +176,7 @@ namespace Kalkulator1
                                     // scale_count 4 gives 195 per column. A non-numeric
                                     // scale_count is ignored, and integer division truncates any
                                     // remainder.
-                                    int widthItem = Convert.ToInt32(width / count);
+                                    int widthItem = width / count;
                                     int widthField = 85;
                                     int maxLabelHeight = 20;
                                     for (int i = 0; i < definitionNode.ChildNodes.Count; i++)
@@ -229,7 +228,7 @@ namespace Kalkulator1
                                         // text wraps because AutoSize is on and the maximum height
                                         // is 0.
                                         label.MaximumSize = new Size(currentWidthItem - currentWidthField, 0);
-                                        label.Font = new Font(myfont, (float)9);
+                                        label.Font = new Font(myfont, 9f);
                                         label.Location = new Point(left, top);
                                         label.Padding = new Padding(10, 0, 10, 0);
 
@@ -293,10 +292,10 @@ namespace Kalkulator1
                                                 // branch, and again after the defaults at the end of
                                                 // it, so it wins over them as it does in the plain
                                                 // TextBox branch.
-                                                XmlNode tempxerr = save.SelectSingleNode("/save/header/" + textbox.Name);
-                                                if (tempxerr != null)
+                                                XmlNode tempNode = save.SelectSingleNode("/save/header/" + textbox.Name);
+                                                if (tempNode != null)
                                                 {
-                                                    textbox.Text = tempxerr.InnerText;
+                                                    textbox.Text = tempNode.InnerText;
                                                 }
 
                                                 // The date default must already be in "DD-MM-YYYY"
@@ -375,9 +374,9 @@ namespace Kalkulator1
                                                 // is kept.
                                                 if (!(valueName.Value == "data-ost-aktualizacji" && dataAktualizacjiNode != null))
                                                 {
-                                                    if (tempxerr != null)
+                                                    if (tempNode != null)
                                                     {
-                                                        textbox.Text = tempxerr.InnerText;
+                                                        textbox.Text = tempNode.InnerText;
                                                     }
                                                     else if (valueDefault != null && valueDefault.Value != "")
                                                     {
@@ -446,7 +445,7 @@ namespace Kalkulator1
                                                     // caught below as a wrong header.
                                                     if (valueName.Value == "jns_kod" || valueName.Value == "nameGmina" || valueName.Value == "namePowiat" || valueName.Value == "nameWojewodztwo")
                                                     {
-                                                        textbox.Text = obwNode.Attributes.GetNamedItem(valueName.Value).Value;
+                                                        textbox.Text = jnsNode.Attributes.GetNamedItem(valueName.Value).Value;
                                                     }
                                                     // Prefills are used only when nothing was saved for
                                                     // this field. Each lookup overwrites textbox.Text
@@ -466,19 +465,19 @@ namespace Kalkulator1
                                                         // these walks check each node name and each
                                                         // attribute for null. Missing data leaves the field
                                                         // empty instead of throwing.
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
                                                             // Each of these walks checks the node name ("obw",
                                                             // "inst", "okr") before reading attributes. Sibling
                                                             // nodes of other kinds are therefore skipped.
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
-                                                                        foreach (XmlNode okrNode in obwNode2)
+                                                                        foreach (XmlNode okrNode in instNode)
                                                                         {
                                                                             if (okrNode.Name == "okr" && okrNode.Attributes.GetNamedItem("nr") != null && okrNode.Attributes.GetNamedItem("nr").Value == okreg)
                                                                             {
@@ -495,16 +494,16 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "algorytmOKW_L")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
-                                                                        foreach (XmlNode okrNode in obwNode2)
+                                                                        foreach (XmlNode okrNode in instNode)
                                                                         {
                                                                             if (okrNode.Name == "okr" && okrNode.Attributes.GetNamedItem("nr") != null && okrNode.Attributes.GetNamedItem("nr").Value == okreg)
                                                                             {
@@ -521,16 +520,16 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "algorytmOKW_R")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
-                                                                        foreach (XmlNode okrNode in obwNode2)
+                                                                        foreach (XmlNode okrNode in instNode)
                                                                         {
                                                                             if (okrNode.Name == "okr" && okrNode.Attributes.GetNamedItem("nr") != null && okrNode.Attributes.GetNamedItem("nr").Value == okreg)
                                                                             {
@@ -549,7 +548,7 @@ namespace Kalkulator1
                                                     // check on node name or institution.
                                                     if (valueName.Value == "siedzibaObwod")
                                                     {
-                                                        foreach (XmlNode obwodNode in obwNode)
+                                                        foreach (XmlNode obwodNode in jnsNode)
                                                         {
                                                             if (obwodNode.Attributes.GetNamedItem("nr") != null && obwodNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
@@ -564,15 +563,15 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "liczbamandatow")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
-                                                                        foreach (XmlNode okrNode in obwNode2)
+                                                                        foreach (XmlNode okrNode in instNode)
                                                                         {
                                                                             if (okrNode.Name == "okr" && okrNode.Attributes.GetNamedItem("nr") != null && okrNode.Attributes.GetNamedItem("nr").Value == okreg)
                                                                             {
@@ -589,19 +588,19 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "wyborRady")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
 
-                                                                        if (obwNode2.Attributes.GetNamedItem("nazwaRadyMian") != null)
+                                                                        if (instNode.Attributes.GetNamedItem("nazwaRadyMian") != null)
                                                                         {
-                                                                            textbox.Text = obwNode2.Attributes.GetNamedItem("nazwaRadyMian").Value;
+                                                                            textbox.Text = instNode.Attributes.GetNamedItem("nazwaRadyMian").Value;
                                                                         }
 
 
@@ -613,22 +612,22 @@ namespace Kalkulator1
 
                                                     if (valueName.Value == "organNazwa")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
 
-                                                                        if (obwNode2.Attributes.GetNamedItem("organNazwa") != null)
+                                                                        if (instNode.Attributes.GetNamedItem("organNazwa") != null)
                                                                         {
                                                                             // ToUpper uses the current culture, so Polish
                                                                             // letters are upper-cased according to the machine's
                                                                             // locale settings.
-                                                                            textbox.Text = obwNode2.Attributes.GetNamedItem("organNazwa").Value.ToUpper();
+                                                                            textbox.Text = instNode.Attributes.GetNamedItem("organNazwa").Value.ToUpper();
                                                                         }
 
 
@@ -640,19 +639,19 @@ namespace Kalkulator1
 
                                                     if (valueName.Value == "nazwaRadyDopel")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
 
-                                                                        if (obwNode2.Attributes.GetNamedItem("nazwaRadyDopel") != null)
+                                                                        if (instNode.Attributes.GetNamedItem("nazwaRadyDopel") != null)
                                                                         {
-                                                                            textbox.Text = obwNode2.Attributes.GetNamedItem("nazwaRadyDopel").Value.ToUpper();
+                                                                            textbox.Text = instNode.Attributes.GetNamedItem("nazwaRadyDopel").Value.ToUpper();
                                                                         }
 
 
@@ -699,7 +698,7 @@ namespace Kalkulator1
                                                 {
                                                     if (valueName.Value == "jns_kod" || valueName.Value == "nameGmina" || valueName.Value == "namePowiat" || valueName.Value == "nameWojewodztwo")
                                                     {
-                                                        textbox.Text = obwNode.Attributes.GetNamedItem(valueName.Value).Value;
+                                                        textbox.Text = jnsNode.Attributes.GetNamedItem(valueName.Value).Value;
                                                     }
                                                     if (valueName.Value == "nr")
                                                     {
@@ -711,16 +710,16 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "algorytmOKW")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
-                                                                        foreach (XmlNode okrNode in obwNode2)
+                                                                        foreach (XmlNode okrNode in instNode)
                                                                         {
                                                                             if (okrNode.Name == "okr" && okrNode.Attributes.GetNamedItem("nr") != null && okrNode.Attributes.GetNamedItem("nr").Value == okreg)
                                                                             {
@@ -737,16 +736,16 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "algorytmOKW_L")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
-                                                                        foreach (XmlNode okrNode in obwNode2)
+                                                                        foreach (XmlNode okrNode in instNode)
                                                                         {
                                                                             if (okrNode.Name == "okr" && okrNode.Attributes.GetNamedItem("nr") != null && okrNode.Attributes.GetNamedItem("nr").Value == okreg)
                                                                             {
@@ -763,16 +762,16 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "algorytmOKW_R")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
-                                                                        foreach (XmlNode okrNode in obwNode2)
+                                                                        foreach (XmlNode okrNode in instNode)
                                                                         {
                                                                             if (okrNode.Name == "okr" && okrNode.Attributes.GetNamedItem("nr") != null && okrNode.Attributes.GetNamedItem("nr").Value == okreg)
                                                                             {
@@ -789,7 +788,7 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "siedzibaObwod")
                                                     {
-                                                        foreach (XmlNode obwodNode in obwNode)
+                                                        foreach (XmlNode obwodNode in jnsNode)
                                                         {
                                                             if (obwodNode.Attributes.GetNamedItem("nr") != null && obwodNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
@@ -804,15 +803,15 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "liczbamandatow")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
-                                                                        foreach (XmlNode okrNode in obwNode2)
+                                                                        foreach (XmlNode okrNode in instNode)
                                                                         {
                                                                             if (okrNode.Name == "okr" && okrNode.Attributes.GetNamedItem("nr") != null && okrNode.Attributes.GetNamedItem("nr").Value == okreg)
                                                                             {
@@ -829,19 +828,19 @@ namespace Kalkulator1
                                                     }
                                                     if (valueName.Value == "wyborRady")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
 
-                                                                        if (obwNode2.Attributes.GetNamedItem("nazwaRadyMian") != null)
+                                                                        if (instNode.Attributes.GetNamedItem("nazwaRadyMian") != null)
                                                                         {
-                                                                            textbox.Text = obwNode2.Attributes.GetNamedItem("nazwaRadyMian").Value;
+                                                                            textbox.Text = instNode.Attributes.GetNamedItem("nazwaRadyMian").Value;
                                                                         }
 
 
@@ -853,19 +852,19 @@ namespace Kalkulator1
 
                                                     if (valueName.Value == "organNazwa")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
 
-                                                                        if (obwNode2.Attributes.GetNamedItem("organNazwa") != null)
+                                                                        if (instNode.Attributes.GetNamedItem("organNazwa") != null)
                                                                         {
-                                                                            textbox.Text = obwNode2.Attributes.GetNamedItem("organNazwa").Value.ToUpper();
+                                                                            textbox.Text = instNode.Attributes.GetNamedItem("organNazwa").Value.ToUpper();
                                                                         }
 
 
@@ -877,19 +876,19 @@ namespace Kalkulator1
 
                                                     if (valueName.Value == "nazwaRadyDopel")
                                                     {
-                                                        foreach (XmlNode jnsNode in obwNode)
+                                                        foreach (XmlNode obwNode in jnsNode)
                                                         {
-                                                            if (jnsNode.Name == "obw" && jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                                                            if (obwNode.Name == "obw" && obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                                                             {
 
-                                                                foreach (XmlNode obwNode2 in jnsNode)
+                                                                foreach (XmlNode instNode in obwNode)
                                                                 {
-                                                                    if (obwNode2.Name == "inst" && obwNode2.Attributes.GetNamedItem("kod") != null && obwNode2.Attributes.GetNamedItem("kod").Value == inst && obwNode2.Attributes.GetNamedItem("inst_jns") != null && obwNode2.Attributes.GetNamedItem("inst_jns").Value == instJNS)
+                                                                    if (instNode.Name == "inst" && instNode.Attributes.GetNamedItem("kod") != null && instNode.Attributes.GetNamedItem("kod").Value == inst && instNode.Attributes.GetNamedItem("inst_jns") != null && instNode.Attributes.GetNamedItem("inst_jns").Value == instJNS)
                                                                     {
 
-                                                                        if (obwNode2.Attributes.GetNamedItem("nazwaRadyDopel") != null)
+                                                                        if (instNode.Attributes.GetNamedItem("nazwaRadyDopel") != null)
                                                                         {
-                                                                            textbox.Text = obwNode2.Attributes.GetNamedItem("nazwaRadyDopel").Value.ToUpper();
+                                                                            textbox.Text = instNode.Attributes.GetNamedItem("nazwaRadyDopel").Value.ToUpper();
                                                                         }
 
 
@@ -978,25 +977,25 @@ namespace Kalkulator1
                 // Per-station settings are read after the layout is built. They come from the
                 // station whose "nr" equals obwod and the institution whose "kod" and "inst_jns"
                 // match.
-                foreach (XmlNode jnsNode in obwNode)
+                foreach (XmlNode obwNode in jnsNode)
                 {
-                    if (jnsNode.Attributes.GetNamedItem("nr") != null && jnsNode.Attributes.GetNamedItem("nr").Value == obwod)
+                    if (obwNode.Attributes.GetNamedItem("nr") != null && obwNode.Attributes.GetNamedItem("nr").Value == obwod)
                     {
                         // typeObw keeps its previous value when the station has no typ_obwodu
                         // attribute.
-                        XmlNode typ_obwoduNode = jnsNode.Attributes.GetNamedItem("typ_obwodu");
+                        XmlNode typ_obwoduNode = obwNode.Attributes.GetNamedItem("typ_obwodu");
                         if (typ_obwoduNode != null)
                         {
                             typeObw = typ_obwoduNode.Value;
                         }
-                        foreach (XmlNode obwNode2 in jnsNode)
+                        foreach (XmlNode instNode in obwNode)
                         {
-                            XmlNode item = obwNode2.Attributes.GetNamedItem("kod");
+                            XmlNode item = instNode.Attributes.GetNamedItem("kod");
                             // The indexer access to "inst_jns" throws NullReferenceException when
                             // that attribute is missing on a node whose "kod" matches.
-                            if (item != null && item.Value == inst && obwNode2.Attributes["inst_jns"].Value == instJNS)
+                            if (item != null && item.Value == inst && instNode.Attributes["inst_jns"].Value == instJNS)
                             {
-                                XmlNode nakladNode = obwNode2.Attributes.GetNamedItem("naklad");
+                                XmlNode nakladNode = instNode.Attributes.GetNamedItem("naklad");
                                 if (nakladNode != null)
                                 {
                                     // naklad accepts 1 to 3 digits. Values from 0 to 100 are kept
@@ -1015,7 +1014,7 @@ namespace Kalkulator1
                                     }
                                 }
 
-                                XmlNode plusminusNode = obwNode2.Attributes.GetNamedItem("plusminus");
+                                XmlNode plusminusNode = instNode.Attributes.GetNamedItem("plusminus");
                                 // The pattern allows 0 to 2 digits, so an empty attribute passes
                                 // and plusminus becomes "", not "0". A missing or longer value
                                 // resets plusminus to "0".
@@ -1029,7 +1028,7 @@ namespace Kalkulator1
 
                                 }
 
-                                XmlNode plusNode = obwNode2.Attributes.GetNamedItem("plus");
+                                XmlNode plusNode = instNode.Attributes.GetNamedItem("plus");
                                 // plus and minus take any run of digits. Anything else, including
                                 // a missing attribute, resets them to "0".
                                 if (plusNode != null && Regex.IsMatch(plusNode.Value, "^[0-9]+$"))
@@ -1041,7 +1040,7 @@ namespace Kalkulator1
                                     plus = "0";
 
                                 }
-                                XmlNode minusNode = obwNode2.Attributes.GetNamedItem("minus");
+                                XmlNode minusNode = instNode.Attributes.GetNamedItem("minus");
                                 if (minusNode != null && Regex.IsMatch(minusNode.Value, "^[0-9]+$"))
                                 {
                                     minus = minusNode.Value;
@@ -1052,7 +1051,7 @@ namespace Kalkulator1
 
                                 }
 
-                                foreach (XmlNode okrNode in obwNode2)
+                                foreach (XmlNode okrNode in instNode)
                                 {
                                     // The district is matched only by "nr". When several districts
                                     // match, the last one wins.
