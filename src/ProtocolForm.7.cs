@@ -76,9 +76,9 @@ namespace Kalkulator1 {
                 int yy = 0;
                 //***** Podstawowe *****
 
-                foreach(XmlNode test in CLroot) {
+                foreach(XmlNode section in CLroot) {
 
-                    XmlNode typ = test.Attributes.GetNamedItem("type");
+                    XmlNode typ = section.Attributes.GetNamedItem("type");
                     // A top-level node without a "type" attribute ends the loop (see the break
                     // below), so every section after it is ignored.
                     if (typ != null) {
@@ -93,8 +93,8 @@ namespace Kalkulator1 {
 								//*************************************
 								// CALCULATOR
 								//*************************************
-								if (test.Name == "fields") {
-									foreach(XmlNode field in test) {
+								if (section.Name == "fields") {
+									foreach(XmlNode field in section) {
 										if (field.Name == "title") {
 											Label la = new Label();
 											la.Text = field.InnerText;
@@ -198,36 +198,36 @@ namespace Kalkulator1 {
 
 
 
-											XmlNode qq = field.Attributes.GetNamedItem("district");
-											XmlNode qqq = field.Attributes.GetNamedItem("districtDefault");
+											XmlNode district = field.Attributes.GetNamedItem("district");
+											XmlNode districtDefault = field.Attributes.GetNamedItem("districtDefault");
 											// "ALL" or a missing "district" attribute leaves the
 											// field as it is. Only "ONLY:" and "EXCLUDE:" rules
 											// change it, and both are compared case-insensitively
 											// with typeObw.
-											if (qq != null && qq.Value.ToUpper() != "ALL") {
+											if (district != null && district.Value.ToUpper() != "ALL") {
 												// IsMatch is used here as a plain substring test.
 												// The pattern has no regex metacharacters.
-												if (System.Text.RegularExpressions.Regex.IsMatch(qq.Value.ToUpper(), "ONLY:")) {
-													string type_qq = qq.Value.ToUpper().Replace("ONLY:", "");
+												if (System.Text.RegularExpressions.Regex.IsMatch(district.Value.ToUpper(), "ONLY:")) {
+													string districtType = district.Value.ToUpper().Replace("ONLY:", "");
 													// With ONLY:, the field is disabled exactly when the
 													// district type equals the listed type.
-													if (type_qq == typeObw.ToUpper()) {
+													if (districtType == typeObw.ToUpper()) {
 														enabledField = false;
-														if (qqq != null) {
+														if (districtDefault != null) {
 															// districtDefault replaces any default set by the
 															// correspondence rule above, because it runs later.
-															corre = qqq.Value;
+															corre = districtDefault.Value;
 														}
 													}
 												}
-												if (System.Text.RegularExpressions.Regex.IsMatch(qq.Value.ToUpper(), "EXCLUDE:")) {
-													string type_qq = qq.Value.ToUpper().Replace("EXCLUDE:", "");
+												if (System.Text.RegularExpressions.Regex.IsMatch(district.Value.ToUpper(), "EXCLUDE:")) {
+													string districtType = district.Value.ToUpper().Replace("EXCLUDE:", "");
 													// With EXCLUDE:, the field is disabled when the
 													// district type differs from the listed type.
-													if (type_qq != typeObw.ToUpper()) {
+													if (districtType != typeObw.ToUpper()) {
 														enabledField = false;
-														if (qqq != null) {
-															corre = qqq.Value;
+														if (districtDefault != null) {
+															corre = districtDefault.Value;
 														}
 													}
 												}
@@ -271,7 +271,7 @@ namespace Kalkulator1 {
 													
 													te.MouseClick += Control_S1_MouseClick;
 													te.LostFocus += LostFocus;
-													te.Location = new Point(xx, yy + 0);
+													te.Location = new Point(xx, yy);
 													te.CausesValidation = true;
 
 													XmlNode datatype = fields.ParentNode.Attributes.GetNamedItem("data");
@@ -338,7 +338,7 @@ namespace Kalkulator1 {
 						if (typ != null && typ.Value == "additional-calculator") {
                             // ***************
                             //ADDITIONAL 
-                            foreach(XmlNode field1 in test) {
+                            foreach(XmlNode field1 in section) {
                                 if (field1.Name == "field") {
 
                                     XmlNode typ1 = field1.Attributes.GetNamedItem("data");
@@ -396,7 +396,7 @@ namespace Kalkulator1 {
                                                 List<Field> listaPola = new List<Field>();
                                                 listaPola = readPatternCandidate(fields,listaPola);
                                                 int ii2 = 1;
-                                                string xx2 = "" ;
+                                                string candidateId = "" ;
                                                 // kandQ counts every candidate line, whatever its
                                                 // status. It numbers the placeholder entries for "S"
                                                 // rows.
@@ -467,12 +467,12 @@ namespace Kalkulator1 {
 
                                                             if (listaPola[pp].getIdCandidate() == listaPola[pp].getIdCandidate().Replace("parent:","")) {
                                                                 if (linie.FirstChild.Attributes.GetNamedItem(listaPola[pp].getIdCandidate()) != null) {
-                                                                    xx2 = linie.FirstChild.Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
+                                                                    candidateId = linie.FirstChild.Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
                                                                 }
                                                             } else {
                                                                 string parent = listaPola[pp].getIdCandidate().Replace("parent:","");
                                                                 if (linie.Attributes.GetNamedItem(parent) != null) {
-                                                                    xx2 = linie.Attributes.GetNamedItem(parent).Value ;
+                                                                    candidateId = linie.Attributes.GetNamedItem(parent).Value ;
                                                                 }
                                                             }
 														
@@ -573,7 +573,7 @@ namespace Kalkulator1 {
                                                                 xx = 10;
                                                                 la.Text = ima;
                                                                 la.AutoSize = true;
-                                                                la.MaximumSize =  new Size(x_sum - 105, 0);
+                                                                la.MaximumSize =  new Size(x_sum - saveWidth, 0);
                                                                 la.Font = new Font(myfont, 9);
                                                                 la.Location = new Point(xx, yy);
                                                                 xx = (x_sum - 95);
@@ -623,10 +623,10 @@ namespace Kalkulator1 {
                                                                     range.Add(te.Name,listaPola[pp].getRange(te.Name));
                                                                 } catch (System.Exception) { }
                                                                 // candidatesRule maps each vote box name to its
-                                                                // candidate id. xx2 is then cleared, so the id
+                                                                // candidate id. candidateId is then cleared, so the id
                                                                 // cannot carry over to the next line.
-                                                                candidatesRule[te.Name] = xx2;
-                                                                xx2 = "";
+                                                                candidatesRule[te.Name] = candidateId;
+                                                                candidateId = "";
 
                                                                 
 
@@ -636,12 +636,12 @@ namespace Kalkulator1 {
                                                         if (wyswietl == "S") {
                                                             if (listaPola[pp].getIdCandidate() == listaPola[pp].getIdCandidate().Replace("parent:","")) {
                                                                 if (linie.FirstChild.Attributes.GetNamedItem(listaPola[pp].getIdCandidate()) != null) {
-                                                                    xx2 = linie.FirstChild.Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
+                                                                    candidateId = linie.FirstChild.Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
                                                                 }
                                                             } else {
                                                                 string parent = listaPola[pp].getIdCandidate().Replace("parent:","");
                                                                 if (linie.Attributes.GetNamedItem(parent) != null) {
-                                                                    xx2 = linie.Attributes.GetNamedItem(parent).Value ;
+                                                                    candidateId = linie.Attributes.GetNamedItem(parent).Value ;
                                                                 }
                                                             }
 
@@ -655,8 +655,8 @@ namespace Kalkulator1 {
                                                                 // The placeholder element holds the literal text "X"
                                                                 // and carries the candidate id in its id_kand
                                                                 // attribute.
-                                                                xmlKandydaci = xmlKandydaci + "<"+f+" id_kand=\""+xx2+"\">X</"+f+">";
-                                                                xx2 = "";
+                                                                xmlKandydaci = xmlKandydaci + "<"+f+" id_kand=\""+candidateId+"\">X</"+f+">";
+                                                                candidateId = "";
                                                             }
                                                         }
                                                     }
@@ -679,7 +679,7 @@ namespace Kalkulator1 {
                                                         Label la = new Label();
                                                         la.Text = listaPola[pp].getName1();
                                                         la.AutoSize = true;
-                                                        la.MaximumSize =  new Size(x_sum - 105, 0);
+                                                        la.MaximumSize =  new Size(x_sum - saveWidth, 0);
                                                         la.Font = new Font(myfont, 9);
                                                         la.Location = new Point(xx, yy);
                                                         xx = (x_sum - 95);
@@ -724,13 +724,13 @@ namespace Kalkulator1 {
                                                 int ii2 = 1;
                                             
                                                 foreach(XmlNode linie in cand){
-                                                    XmlNode notActivList = linie.Attributes.GetNamedItem("lista_status");
+                                                    XmlNode listStatus = linie.Attributes.GetNamedItem("lista_status");
 
                                                     // Lists with lista_status "R" get a heading, input
                                                     // rows and candidate boxes. Lists with "U" only add
                                                     // placeholder elements to xmlKandydaci (see below).
                                                     // Any other status adds nothing.
-                                                    if (notActivList != null && notActivList.Value=="R") {
+                                                    if (listStatus != null && listStatus.Value=="R") {
                                                         foreach(XmlNode title in fields){
 
                                                             if ( title.Name == "title") {
@@ -796,7 +796,7 @@ namespace Kalkulator1 {
                                                                         Label la = new Label();
                                                                         la.Text = listaPola[pp].getName1();
                                                                         la.AutoSize = true;
-                                                                        la.MaximumSize =  new Size(Form2panel.Width - 105, 0);
+                                                                        la.MaximumSize =  new Size(Form2panel.Width - saveWidth, 0);
                                                                         la.Font = new Font(myfont, 9);
                                                                         la.Location = new Point(xx, yy);
                                                                         xx = (Form2panel.Width  - 95);
@@ -819,14 +819,10 @@ namespace Kalkulator1 {
                                                                         te.Validated  += number_Validated;
                                                                         try {
                                                                             typeValidation.Add(te.Name,"number");
-                                                                        } catch (System.Exception es) {
-                                                                            Exception e = es;
-                                                                        };
+                                                                        } catch (System.Exception) { };
                                                                         try {
                                                                             Form1panel.Controls.Add(te);
-                                                                        } catch (System.Exception et) {
-                                                                            Exception e = et;
-                                                                        }
+                                                                        } catch (System.Exception) { }
                                                                         if (la.Height > 20) {
                                                                             yy = yy + la.Height + 5;
                                                                         } else {
@@ -849,7 +845,7 @@ namespace Kalkulator1 {
                                                                 // above, only FirstChild is read.
                                                                 for (int pp1=0;pp1<linie.ChildNodes.Count;pp1++) {
 
-                                                                    string xx2 = "" ;
+                                                                    string candidateId = "" ;
 
                                                                     Label la = new Label();
                                                                     TextBox te = new TextBox();
@@ -896,12 +892,12 @@ namespace Kalkulator1 {
 
                                                                             if (listaPola[pp].getIdCandidate() == listaPola[pp].getIdCandidate().Replace("parent:","")) {
                                                                                 if (linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()) != null) {
-                                                                                    xx2 = linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
+                                                                                    candidateId = linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
                                                                                 }
                                                                             } else {
                                                                                 string parent = listaPola[pp].getIdCandidate().Replace("parent:","");
                                                                                 if (linie.Attributes.GetNamedItem(parent) != null) {
-                                                                                    xx2 = linie.Attributes.GetNamedItem(parent).Value ;
+                                                                                    candidateId = linie.Attributes.GetNamedItem(parent).Value ;
                                                                                 }
                                                                             }
 
@@ -973,7 +969,7 @@ namespace Kalkulator1 {
                                                                                 xx = 10;
                                                                                 la.Text = ima;
                                                                                 la.AutoSize = true;
-                                                                                la.MaximumSize =  new Size(Form2panel.Width - 105, 0);
+                                                                                la.MaximumSize =  new Size(Form2panel.Width - saveWidth, 0);
                                                                                 la.Font = new Font(myfont, 9);
                                                                                 la.Location = new Point(xx, yy);
                                                                                 xx = (Form2panel.Width  - 95);
@@ -986,8 +982,7 @@ namespace Kalkulator1 {
                                                                                 // Both placeholders are filled. With template
                                                                                 // "gX_Y", the fourth shown candidate of list 2
                                                                                 // becomes "g4_2".
-                                                                                string nz = listaPola[pp].getSave().Replace("X",ii2.ToString()).Replace("Y",nr.ToString());
-                                                                                te.Name = nz;
+                                                                                te.Name = listaPola[pp].getSave().Replace("X",ii2.ToString()).Replace("Y",nr.ToString());
                                                                                 XmlNode exists = save.SelectSingleNode(saveType + "/" + te.Name);
                                                                                 if(exists != null) {
                                                                                     te.Text = exists.InnerText;
@@ -1015,19 +1010,19 @@ namespace Kalkulator1 {
                                                                                 try {
                                                                                     range.Add(te.Name,listaPola[pp].getRange(te.Name) );
                                                                                 } catch (System.Exception) { }
-                                                                                candidatesRule[te.Name] = xx2;
-                                                                                xx2 = "";
+                                                                                candidatesRule[te.Name] = candidateId;
+                                                                                candidateId = "";
                                                                             }
                                                                         }
                                                                         if (wyswietl == "S") {
                                                                             if (listaPola[pp].getIdCandidate() == listaPola[pp].getIdCandidate().Replace("parent:","")) {
                                                                                 if (linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()) != null) {
-                                                                                    xx2 = linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
+                                                                                    candidateId = linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
                                                                                 }
                                                                             } else {
                                                                                 string parent = listaPola[pp].getIdCandidate().Replace("parent:","");
                                                                                 if (linie.Attributes.GetNamedItem(parent) != null) {
-                                                                                    xx2 = linie.Attributes.GetNamedItem(parent).Value ;
+                                                                                    candidateId = linie.Attributes.GetNamedItem(parent).Value ;
                                                                                 }
                                                                             }
 
@@ -1038,12 +1033,12 @@ namespace Kalkulator1 {
                                                                                 // template "gX_Y" gives "gS1_2".
                                                                                 string f = listaPola[pp].getSave().Replace("X","S"+pp1).Replace("Y",nr.ToString());
 
-                                                                                f = "<"+f+" id_kand=\""+xx2+"\">X</"+f+">";
+                                                                                f = "<"+f+" id_kand=\""+candidateId+"\">X</"+f+">";
                                                                         
                                                                                 xmlKandydaci = xmlKandydaci + f;
                                         
                                                                         
-                                                                                xx2 = "";
+                                                                                candidateId = "";
                                                                             }
                                                                         }
                                                                     }
@@ -1066,7 +1061,7 @@ namespace Kalkulator1 {
                                                     // "U" lists build no visible controls. Their
                                                     // placeholders use the current nr, which then
                                                     // moves on, so the next "R" list gets its own Y.
-                                                    if (notActivList!=null && notActivList.Value=="U") {
+                                                    if (listStatus!=null && listStatus.Value=="U") {
                                                         foreach(XmlNode title in fields) {
                                                             if (title.Name == "patternrow") {
                                                                 List<Field> listaPola = new List<Field>();
@@ -1089,7 +1084,7 @@ namespace Kalkulator1 {
                                                                 ii2=1;
                                                                 for (int pp1=0;pp1<linie.ChildNodes.Count;pp1++) {
 
-                                                                    string xx2 = "" ;
+                                                                    string candidateId = "" ;
 
                                                                     Label la = new Label();
                                                                     TextBox te = new TextBox();
@@ -1139,12 +1134,12 @@ namespace Kalkulator1 {
 
                                                                             if (listaPola[pp].getIdCandidate() == listaPola[pp].getIdCandidate().Replace("parent:","")) {
                                                                                 if (linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()) != null) {
-                                                                                    xx2 = linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
+                                                                                    candidateId = linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
                                                                                 }
                                                                             } else {
                                                                                 string parent = listaPola[pp].getIdCandidate().Replace("parent:","");
                                                                                 if (linie.Attributes.GetNamedItem(parent) != null) {
-                                                                                    xx2 = linie.Attributes.GetNamedItem(parent).Value ;
+                                                                                    candidateId = linie.Attributes.GetNamedItem(parent).Value ;
                                                                                 }
                                                                             }
 
@@ -1216,12 +1211,12 @@ namespace Kalkulator1 {
                                                                         if (wyswietl == "S") {
                                                                             if (listaPola[pp].getIdCandidate() == listaPola[pp].getIdCandidate().Replace("parent:","")) {
                                                                                 if (linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()) != null) {
-                                                                                    xx2 = linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
+                                                                                    candidateId = linie.ChildNodes[pp1].Attributes.GetNamedItem(listaPola[pp].getIdCandidate()).Value ;
                                                                                 }
                                                                             } else {
                                                                                 string parent = listaPola[pp].getIdCandidate().Replace("parent:","");
                                                                                 if (linie.Attributes.GetNamedItem(parent) != null) {
-                                                                                    xx2 = linie.Attributes.GetNamedItem(parent).Value ;
+                                                                                    candidateId = linie.Attributes.GetNamedItem(parent).Value ;
                                                                                 }
                                                                             }
 
@@ -1231,9 +1226,9 @@ namespace Kalkulator1 {
                                                                                 // naming as in "R" lists.
                                                                                 string f = listaPola[pp].getSave().Replace("X","S"+pp1).Replace("Y",nr.ToString());
 
-                                                                                xmlKandydaci = xmlKandydaci + "<"+f+" id_kand=\""+xx2+"\">X</"+f+">";
+                                                                                xmlKandydaci = xmlKandydaci + "<"+f+" id_kand=\""+candidateId+"\">X</"+f+">";
                                         
-                                                                                xx2 = "";
+                                                                                candidateId = "";
                                                                             }
                                                                         }
                                                                     }
@@ -1260,8 +1255,8 @@ namespace Kalkulator1 {
                             xx = 10;
                             yy = yy + 30;
 
-                            if (test.Name == "fields") {
-								foreach(XmlNode field in test) {
+                            if (section.Name == "fields") {
+								foreach(XmlNode field in section) {
                                     string corre = "";
                                     bool enabledField = true;
                                     // enabled="false" disables the box and also adds its name to
@@ -1290,24 +1285,24 @@ namespace Kalkulator1 {
 
 
 
-                                    XmlNode qq = field.Attributes.GetNamedItem("district");
-                                    XmlNode qqq = field.Attributes.GetNamedItem("districtDefault");
-                                    if (qq != null && qq.Value.ToUpper() != "ALL") {
-                                        if (System.Text.RegularExpressions.Regex.IsMatch(qq.Value.ToUpper(), "ONLY:")) {
-                                            string type_qq = qq.Value.ToUpper().Replace("ONLY:", "");
-                                            if (type_qq == typeObw.ToUpper()) {
+                                    XmlNode district = field.Attributes.GetNamedItem("district");
+                                    XmlNode districtDefault = field.Attributes.GetNamedItem("districtDefault");
+                                    if (district != null && district.Value.ToUpper() != "ALL") {
+                                        if (System.Text.RegularExpressions.Regex.IsMatch(district.Value.ToUpper(), "ONLY:")) {
+                                            string districtType = district.Value.ToUpper().Replace("ONLY:", "");
+                                            if (districtType == typeObw.ToUpper()) {
                                                 enabledField = false;
-                                                if (qqq != null) {
-                                                    corre = qqq.Value;
+                                                if (districtDefault != null) {
+                                                    corre = districtDefault.Value;
                                                 }
                                             }
                                         }
-                                        if (System.Text.RegularExpressions.Regex.IsMatch(qq.Value.ToUpper(), "EXCLUDE:")) {
-                                            string type_qq = qq.Value.ToUpper().Replace("EXCLUDE:", "");
-                                            if (type_qq != typeObw.ToUpper()) {
+                                        if (System.Text.RegularExpressions.Regex.IsMatch(district.Value.ToUpper(), "EXCLUDE:")) {
+                                            string districtType = district.Value.ToUpper().Replace("EXCLUDE:", "");
+                                            if (districtType != typeObw.ToUpper()) {
                                                 enabledField = false;
-                                                if (qqq != null) {
-                                                    corre = qqq.Value;
+                                                if (districtDefault != null) {
+                                                    corre = districtDefault.Value;
                                                 }
                                             }
                                         }
@@ -1397,10 +1392,10 @@ namespace Kalkulator1 {
 											value = vN.Value.Replace("additional-table:", "");
 											type = "additional-table";
 										}
-										string[] bbb = value.Split('+');
+										string[] controlNames = value.Split('+');
 
 										corre = "";
-										for (int xxs=0;xxs<bbb.Length;xxs++) {
+										for (int xxs=0;xxs<controlNames.Length;xxs++) {
 											if (xxs != 0) {
 												corre = corre + ", ";
 											}
@@ -1409,7 +1404,7 @@ namespace Kalkulator1 {
 											// prefix, type stays empty and only the separators are
 											// added.
 											if (type == "header") {
-												corre = corre + protocolHeader.Controls[bbb[xxs]].Text;
+												corre = corre + protocolHeader.Controls[controlNames[xxs]].Text;
 											}
 											//calculator
 											if (type == "calculator" || type == "additional-calculator" || type == "additional-table") {
@@ -1417,7 +1412,7 @@ namespace Kalkulator1 {
 												// null from the indexer. The resulting
 												// NullReferenceException is caught by the handler at
 												// the end of the try block.
-												corre = corre + Form1panel.Controls[bbb[xxs]].Text;
+												corre = corre + Form1panel.Controls[controlNames[xxs]].Text;
 											}
 										}
 
