@@ -81,8 +81,8 @@ namespace Kalkulator1
                         
                         // The document name is the last path segment with ".xml" removed, so a
                         // save path ending in name.xml passes "name" to the dialog.
-                        string[] directory = savePath.Split('\\');
-                        EnteringCodes enteringCodes = new EnteringCodes(directory[directory.Length - 1].Replace(".xml", ""), savePath, OU, licensePath,this);
+                        string[] pathSegments = savePath.Split('\\');
+                        EnteringCodes enteringCodes = new EnteringCodes(pathSegments[pathSegments.Length - 1].Replace(".xml", ""), savePath, OU, licensePath,this);
                         enteringCodes.ShowDialog(); 
                         if (goodcertificate)
                         {
@@ -181,7 +181,6 @@ namespace Kalkulator1
             {
                 this.raportPanel.Visible = false;
 				lockHeader();
-				lockHeader();
                 setFirstFocus(committeePanel);
                 committeePanel.Visible = true;
                 errorPanel.Visible = false;
@@ -271,8 +270,8 @@ namespace Kalkulator1
                 int minLPCO = Convert.ToInt32((nodeKomisja_sklad.Attributes.GetNamedItem("min_l_wymaganych").Value));
                 int przewodniczacy = 0;
                 int zastepca = 0;
-                int zalecony = 0;
-                int error2 = 0;
+                int obecni = 0;
+                int errorCount = 0;
                 // Names may not contain digits or any of < > & ; : or a double quote, and must
                 // have at least one character; the empty case is handled separately before this
                 // pattern is applied.
@@ -287,7 +286,7 @@ namespace Kalkulator1
 
                     if (personList.Rows[x].Cells["action3"].Value != null && personList.Rows[x].Cells["action3"].Value.ToString().ToLower() == "true")
                     {
-                        zalecony++;
+                        obecni++;
                     }
                     // A chair or deputy only counts when the same row is also marked present in
                     // action3, so an absent chair leaves przewodniczacy at zero and the committee
@@ -307,7 +306,7 @@ namespace Kalkulator1
                     if (personList.Rows[x].Cells["Funkcja"].Value==null || (personList.Rows[x].Cells["Funkcja"].Value!=null && personList.Rows[x].Cells["Funkcja"].Value.ToString()==""))
                     {
                         errorProvider1.SetErrorWithCount(komisjaL1, "Nie wypełnione pole/a \"Funkcja\"", "FNW" + x.ToString(), "4");
-                        error2++;
+                        errorCount++;
                     }
                     else
                     {
@@ -319,7 +318,7 @@ namespace Kalkulator1
                     if (personList.Rows[x].Cells["Imię"].Value==null || (personList.Rows[x].Cells["Imię"].Value!=null && personList.Rows[x].Cells["Imię"].Value.ToString()==""))
                     {
                         errorProvider1.SetErrorWithCount(komisjaL1, "Nie wypełnione pole/a \"Imię\"" , "INW" + x.ToString(), "4");
-                        error2++;
+                        errorCount++;
                     }
                     else
                     {
@@ -327,7 +326,7 @@ namespace Kalkulator1
                         if (!Regex.IsMatch(personList.Rows[x].Cells["Imię"].Value.ToString(), regexString))
                         {
                             errorProvider1.SetErrorWithCount(komisjaL1, "Nieprawidłowo wypełnione pole/a \"Imię\"", "F-INW" + x.ToString(), "4");
-                            error2++;
+                            errorCount++;
                         }
                         else
                         {
@@ -342,7 +341,7 @@ namespace Kalkulator1
                         if (!Regex.IsMatch(personList.Rows[x].Cells["Drugie imię"].Value.ToString(), regexString))
                         {
                             errorProvider1.SetErrorWithCount(komisjaL1, "Nieprawidłowo wypełnione pole/a \"Drugie imię\"", "F-I2NW" + x.ToString(), "4");
-                            error2++;
+                            errorCount++;
                         }
                         else
                         {
@@ -356,7 +355,7 @@ namespace Kalkulator1
                     if (personList.Rows[x].Cells["Nazwisko"].Value == null || (personList.Rows[x].Cells["Nazwisko"].Value!=null && personList.Rows[x].Cells["Nazwisko"].Value.ToString() == ""))
                     {
                         errorProvider1.SetErrorWithCount(komisjaL1, "Nie wypełnione pole/a \"Nazwisko\"", "NNW" + x.ToString(), "4");
-                        error2++;
+                        errorCount++;
                     }
                     else
                     {
@@ -364,7 +363,7 @@ namespace Kalkulator1
                         if (!Regex.IsMatch(personList.Rows[x].Cells["Nazwisko"].Value.ToString(), regexString))
                         {
                             errorProvider1.SetErrorWithCount(komisjaL1, "Nieprawidłowo wypełnione pole/a \"Nazwisko\"", "F-NNW" + x.ToString(), "4");
-                            error2++;
+                            errorCount++;
                         }
                         else
                         {
@@ -397,14 +396,14 @@ namespace Kalkulator1
                             {
                                 errorProvider1.SetErrorWithCount(komisjaL2, "Liczba osób w komisji powinna mieścić się w przedziale <" + minLPCO.ToString() + ", " + wymaganaLPCO + ">", "SNM10", "4");
                             }
-                            error2++;
+                            errorCount++;
                         }
                         else
                         {
                             // Only rows whose action3 cell reads "true" count as present, and that
                             // count must reach the quorum; unlike the other checks, a missed
-                            // quorum here does not increment error2.
-                            if (zalecony < kworum)
+                            // quorum here does not increment errorCount.
+                            if (obecni < kworum)
                             {
                                 errorProvider1.SetErrorWithCount(komisjaL2, "Nie zebrało się kworum.", "SNM10a", "4");
                             }
@@ -415,7 +414,7 @@ namespace Kalkulator1
                                 // Signing is reached only when no field or row error was counted
                                 // during this pass, so a single bad name blocks it even when the
                                 // roles and the quorum are correct.
-                                if (error2 == 0)
+                                if (errorCount == 0)
                                 {
                                     // zORp records who leads the committee for the signing step:
                                     // "P" for a chair alone, "ZP" for a chair together with a
@@ -442,7 +441,7 @@ namespace Kalkulator1
                                     else
                                     {
                                         errorProvider1.SetErrorWithCount(komisjaL3, "Jest więcej niż jeden zastępca", "SNM12a", "4");
-                                        error2++;
+                                        errorCount++;
                                     }
                                 }
                             }
@@ -451,7 +450,7 @@ namespace Kalkulator1
                     else
                     {
                         errorProvider1.SetErrorWithCount(komisjaL3, "Jest więcej niż jeden przewodniczący", "SNM11a", "4");
-                        error2++;
+                        errorCount++;
                     }
                 }
                 else
@@ -475,11 +474,11 @@ namespace Kalkulator1
                                 {
                                     errorProvider1.SetErrorWithCount(komisjaL2, "Liczba osób w komisji powinna mieścić się w przedziale <" + minLPCO.ToString() + ", " + wymaganaLPCO + ">", "SNM10", "4");
                                 }
-                                error2++;
+                                errorCount++;
                             }
                             else
                             {
-                                if (zalecony < kworum)
+                                if (obecni < kworum)
                                 {
                                     errorProvider1.SetErrorWithCount(komisjaL2, "Nie zebrało się kworum.", "SNM10a", "4");
                                 }
@@ -488,7 +487,7 @@ namespace Kalkulator1
                                     
                                     errorProvider1.SetErrorWithCount(komisjaL2, "", "SNM10a", "4");
                                     errorProvider1.SetErrorWithCount(komisjaL2, "", "SNM10", "4");
-                                    if (error2 == 0)
+                                    if (errorCount == 0)
                                     {
                                         zORp = "Z";
                                         errorProvider1.SetErrorWithCount(komisjaL2, "", "SNM10", "4");
@@ -507,11 +506,11 @@ namespace Kalkulator1
                     else
                     {
                         // With neither a chair nor a deputy, both role errors are raised together
-                        // and error2 is incremented once for the pair; the count and quorum checks
+                        // and errorCount is incremented once for the pair; the count and quorum checks
                         // still run so that all problems are shown at the same time.
                         errorProvider1.SetErrorWithCount(komisjaL3, "Brakuje osoby o funkcji \"PRZEWODNICZĄCY\"", "SNM11", "4");
                         errorProvider1.SetErrorWithCount(komisjaL3, "Brakuje osoby o funkcji \"ZASTĘPCA\"", "SNM12", "4");
-                        error2++;
+                        errorCount++;
                         if (liczenie < minLPCO || liczenie > wymaganaLPCO)
                         {
                             if (minLPCO == wymaganaLPCO)
@@ -522,11 +521,11 @@ namespace Kalkulator1
                             {
                                 errorProvider1.SetErrorWithCount(komisjaL2, "Liczba osób w komisji powinna mieścić się w przedziale <" + minLPCO.ToString() + ", " + wymaganaLPCO + ">", "SNM10", "4");
                             }
-                            error2++;
+                            errorCount++;
                         }
                         else
                         {
-                            if (zalecony < kworum)
+                            if (obecni < kworum)
                             {
                                 errorProvider1.SetErrorWithCount(komisjaL2, "Nie zebrało się kworum.", "SNM10a", "4");
                             }
@@ -568,7 +567,7 @@ namespace Kalkulator1
                 int minLPCO = Convert.ToInt32((nodeKomisja_sklad.Attributes.GetNamedItem("min_l_wymaganych").Value));
                 int przewodniczacy = 0;
                 int zastepca = 0;
-                int zalecony = 0;
+                int obecni = 0;
                 string regexString = "^[^0-9<>&;:" + '"' + "]+$";
 
                 int liczenie = 0;
@@ -577,7 +576,7 @@ namespace Kalkulator1
 
                     if (personList.Rows[x].Cells["action3"].Value != null && personList.Rows[x].Cells["action3"].Value.ToString().ToLower() == "true")
                     {
-                        zalecony++;
+                        obecni++;
                     }
                     if (personList.Rows[x].Cells["Funkcja"].Value != null && personList.Rows[x].Cells["Funkcja"].Value.ToString().ToUpper() == "PRZEWODNICZĄCY" && personList.Rows[x].Cells["action3"].Value != null && personList.Rows[x].Cells["action3"].Value.ToString().ToLower() == "true")
                     {
@@ -693,7 +692,7 @@ namespace Kalkulator1
                             errorsD["gridKomisja"].addHardError("SNM10"); 
                         }
                     }
-                    if (zalecony < kworum)
+                    if (obecni < kworum)
                     {
                         try
                         {
@@ -760,7 +759,7 @@ namespace Kalkulator1
                                 errorsD["gridKomisja"].addHardError("SNM10"); 
                             }
                         }
-                        if (zalecony < kworum)
+                        if (obecni < kworum)
                         {
                             try
                             {
@@ -806,7 +805,7 @@ namespace Kalkulator1
                                 errorsD["gridKomisja"].addHardError("SNM10"); 
                             }
                         }
-                        if (zalecony < kworum)
+                        if (obecni < kworum)
                         {
                             try
                             {
@@ -841,8 +840,7 @@ namespace Kalkulator1
 			// required-field checks elsewhere deal with empty input.
 			if ((sender as TextBox).Text != "")
 			{
-                bool Result_isMatch = (sender as TextBox).Text != "" && Regex.IsMatch((sender as TextBox).Text, Pattern);
-				if (!Result_isMatch)
+				if (!Regex.IsMatch((sender as TextBox).Text, Pattern))
 				{
                     errorProvider1.SetErrorWithCount((sender as TextBox), "Dozwolone tylko litery, cyfry, spacja, przecinek, kropka, dwukropek, myslnik, podłoga i nawiasy okrągłe", "ErrorType", stepControl(sender));
 					(sender as TextBox).ForeColor = Color.Red;
@@ -871,8 +869,7 @@ namespace Kalkulator1
             string Pattern = "^[0-9a-ząćęłńóśźżA-ZĄĆĘŁŃÓŚŹŻÄÖÜËäöüë() ,\\.:\\-–_]+$";
             if (value != "")
             {
-                bool Result_isMatch = Regex.IsMatch(value, Pattern);
-                if (!Result_isMatch)
+                if (!Regex.IsMatch(value, Pattern))
                 {
                     return false;
                 }

@@ -23,8 +23,8 @@ namespace Kalkulator1
             raportPanel.Visible = false;
             wait.setWaitPanel("Trwa ładowanie komisji", "Proszę czekać");
             wait.setVisible(true);
-            personList.RowsAdded -= new DataGridViewRowsAddedEventHandler(dataGridView1_RowsAdded);
-            personList.UserAddedRow -= new DataGridViewRowEventHandler(DataGridView1_UserAddedRow);
+            personList.RowsAdded -= new DataGridViewRowsAddedEventHandler(personList_RowsAdded);
+            personList.UserAddedRow -= new DataGridViewRowEventHandler(personList_UserAddedRow);
 
                 try
                 {
@@ -38,17 +38,17 @@ namespace Kalkulator1
 
                     XmlNode xmlNode = committee.SelectSingleNode("/komisja_sklad");
 
-                    XmlNode pql;
+                    XmlNode savedCommittee;
 
                     // Only save states 0 and 4 take the committee from the save file. If the save
                     // has no /save/komisja_sklad node, the committee definition stays in use.
                     if ((isSave() == 0 || isSave() == 4) && !fromDefinition)
                     {
                         
-                        pql = save.SelectSingleNode("/save/komisja_sklad");
-                        if (pql != null)
+                        savedCommittee = save.SelectSingleNode("/save/komisja_sklad");
+                        if (savedCommittee != null)
                         {
-                            xmlNode = pql;
+                            xmlNode = savedCommittee;
                         }
 
                     }
@@ -348,9 +348,9 @@ namespace Kalkulator1
 
                     // The handlers are attached only after the grid is filled, and detached at the
                     // start of each call, so binding and attribute restoration do not run them.
-                    personList.RowsAdded += new DataGridViewRowsAddedEventHandler(dataGridView1_RowsAdded);
+                    personList.RowsAdded += new DataGridViewRowsAddedEventHandler(personList_RowsAdded);
 
-                    personList.UserAddedRow += new DataGridViewRowEventHandler(DataGridView1_UserAddedRow);
+                    personList.UserAddedRow += new DataGridViewRowEventHandler(personList_UserAddedRow);
 
                     personList.Refresh();
 
@@ -387,19 +387,19 @@ namespace Kalkulator1
         {
             // Header text and masked boxes get consecutive tab stops in the order of their
             // Controls collection.
-            int TabIndex = 0;
+            int tabIndex = 0;
             foreach (Object obj in protocolHeader.Controls)
             {
                 Control c = (Control)obj;
                 if (c is TextBox)
                 {
-                    (c as TextBox).TabIndex = TabIndex;
-                    TabIndex++;
+                    c.TabIndex = tabIndex;
+                    tabIndex++;
                 }
                 if (c is MaskedTextBox)
                 {
-                    (c as MaskedTextBox).TabIndex = TabIndex;
-                    TabIndex++;
+                    c.TabIndex = tabIndex;
+                    tabIndex++;
                 }
             }
 
@@ -685,12 +685,10 @@ namespace Kalkulator1
                     // field key.
                     List<string> field = new List<string>();
 
-                    foreach (KeyValuePair<string, Dictionary<string, SOLLATECValue>> pair1 in warningsHardData)
+                    foreach (KeyValuePair<string, Dictionary<string, SOLLATECValue>> pair in warningsHardData)
                     {
-                        KeyValuePair<string, Dictionary<string, SOLLATECValue>> pair = pair1;
-                        foreach (KeyValuePair<string, SOLLATECValue> pair2 in pair.Value)
+                        foreach (KeyValuePair<string, SOLLATECValue> pairData in pair.Value)
                         {
-                            KeyValuePair<string, SOLLATECValue> pairData = pair2;
                             startX = 0;
                             bool warn = true;
                             for (int i = 0; i < field.Count; i++)
@@ -707,8 +705,7 @@ namespace Kalkulator1
                                 Label label = new Label();
                                 // The message comes from the first group that reported this field.
                                 // Messages for the same key from later groups are not shown.
-                                String tempLabelText = warningsHardData[pair.Key][pairData.Key].getMessage();
-                                label.Text = tempLabelText;
+                                label.Text = warningsHardData[pair.Key][pairData.Key].getMessage();
                                 label.AutoSize = true;
                                 // Label width is limited by errorPanel and box width by
                                 // raportPanel, so the two may differ.
@@ -753,12 +750,10 @@ namespace Kalkulator1
                    // warning gets a second box with the same "_explain" name.
                    List<string> field = new List<string>();
 
-                    foreach (KeyValuePair<string, Dictionary<string, SOLLATECValue>> pair1 in warningsData)
+                    foreach (KeyValuePair<string, Dictionary<string, SOLLATECValue>> pair in warningsData)
                     {
-                        KeyValuePair<string, Dictionary<string, SOLLATECValue>> pair = pair1;
-                        foreach (KeyValuePair<string, SOLLATECValue> pair2 in pair.Value)
+                        foreach (KeyValuePair<string, SOLLATECValue> pairData in pair.Value)
                         {
-                            KeyValuePair<string, SOLLATECValue> pairData = pair2;
                             startX = 0;
                             bool warn = true;
                             for (int i = 0; i < field.Count; i++)
@@ -773,8 +768,7 @@ namespace Kalkulator1
                             {
                                 field.Add(pairData.Key);
                                 Label label = new Label();
-                                String tempLabelText = warningsData[pair.Key][pairData.Key].getMessage();
-                                label.Text = tempLabelText;
+                                label.Text = warningsData[pair.Key][pairData.Key].getMessage();
                                 label.AutoSize = true;
                                 label.MaximumSize = new Size(errorPanel.Size.Width - 20, 0);
                                 // Ordinary warning messages use an 8 pt font, while hard warnings

@@ -118,7 +118,7 @@ namespace Kalkulator1
                             foreach (XmlNode field in item)
                             {
                                 XmlNode formFieldID = field.Attributes.GetNamedItem("name");
-                                XmlNode attrValue = field.Attributes.GetNamedItem("from");
+                                XmlNode fromAttr = field.Attributes.GetNamedItem("from");
                                 XmlNode variable1 = field.Attributes.GetNamedItem("variable1");
                                 XmlNode variable1Mean = field.Attributes.GetNamedItem("variable1Mean");
                                 XmlNode variable2 = field.Attributes.GetNamedItem("variable2");
@@ -128,7 +128,7 @@ namespace Kalkulator1
                                 // "kandydat" gets the 1-based candidate number and the other gets
                                 // the 1-based list number. For example, with lists of 2 and 3
                                 // candidates, this yields 5 field ids.
-                                if (formFieldID != null && attrValue != null && variable1 != null && variable1Mean != null && variable2 != null && variable2Mean != null &&
+                                if (formFieldID != null && fromAttr != null && variable1 != null && variable1Mean != null && variable2 != null && variable2Mean != null &&
                                     variable1.Value != "" && variable1Mean.Value != "" && variable2.Value != "" && variable2Mean.Value != "")
                                 {
                                     if (variable1Mean.Value == "kandydat" && variable2Mean.Value == "lista")
@@ -148,7 +148,7 @@ namespace Kalkulator1
                                                 // placeholder text, it is replaced too.
                                                 string formId = formFieldID.Value.Replace(variable1.Value, (index2 + 1).ToString())
                                                                                    .Replace(variable2.Value, (index1 + 1).ToString());
-                                                validationPatern.addField(formId, attrValue.Value, true);
+                                                validationPatern.addField(formId, fromAttr.Value, true);
                                                 ++index2;
                                             }
                                             ++index1;
@@ -165,7 +165,7 @@ namespace Kalkulator1
                                             {
                                                 string formId = formFieldID.Value.Replace(variable1.Value, index1.ToString())
                                                                                    .Replace(variable2.Value, index2.ToString());
-                                                validationPatern.addField(formId, attrValue.Value, true);
+                                                validationPatern.addField(formId, fromAttr.Value, true);
                                                 ++index2;
                                             }
                                             ++index1;
@@ -177,8 +177,8 @@ namespace Kalkulator1
                                     // This is the single-placeholder form. Either variable2 and
                                     // variable2Mean are both absent, or both are present but
                                     // empty, while variable1 is filled.
-                                    if (formFieldID != null && attrValue != null && variable1 != null && variable1Mean != null && variable2 == null && variable2Mean == null ||
-                                        formFieldID != null && attrValue != null && variable1 != null && variable1Mean != null && variable2 != null && variable2Mean != null && variable1.Value != "" && variable1Mean.Value != "" && variable2.Value == "" && variable2Mean.Value == "")
+                                    if (formFieldID != null && fromAttr != null && variable1 != null && variable1Mean != null && variable2 == null && variable2Mean == null ||
+                                        formFieldID != null && fromAttr != null && variable1 != null && variable1Mean != null && variable2 != null && variable2Mean != null && variable1.Value != "" && variable1Mean.Value != "" && variable2.Value == "" && variable2Mean.Value == "")
                                     {
                                         validationPatern.addVariable(formFieldID.Value);
                                         // "kandydat" expands only when there is exactly one list.
@@ -190,7 +190,7 @@ namespace Kalkulator1
                                             while (index2 <= countcandidatesoflist[0][1])
                                             {
                                                 string formId = formFieldID.Value.Replace(variable1.Value, index2.ToString());
-                                                validationPatern.addField(formId, attrValue.Value, true);
+                                                validationPatern.addField(formId, fromAttr.Value, true);
                                                 ++index2;
                                             }
                                         }
@@ -200,7 +200,7 @@ namespace Kalkulator1
                                             while (index1 <= countcandidatesoflist.Count)
                                             {
                                                 string formId = formFieldID.Value.Replace(variable1.Value, index1.ToString());
-                                                validationPatern.addField(formId, attrValue.Value, true);
+                                                validationPatern.addField(formId, fromAttr.Value, true);
                                                 ++index1;
                                             }
                                         }
@@ -214,7 +214,7 @@ namespace Kalkulator1
                                             while (index2 <= countcandidatesoflist[1][1])
                                             {
                                                 string formId = formFieldID.Value.Replace(variable1.Value, index2.ToString());
-                                                validationPatern.addField(formId, attrValue.Value, true);
+                                                validationPatern.addField(formId, fromAttr.Value, true);
                                                 ++index2;
                                             }
                                         }
@@ -224,7 +224,7 @@ namespace Kalkulator1
                                             while (index2 <= countcandidatesoflist[2][1])
                                             {
                                                 string formId = formFieldID.Value.Replace(variable1.Value, index2.ToString());
-                                                validationPatern.addField(formId, attrValue.Value, true);
+                                                validationPatern.addField(formId, fromAttr.Value, true);
                                                 ++index2;
                                             }
                                         }
@@ -234,9 +234,9 @@ namespace Kalkulator1
                                         // A field with neither placeholder form is added once
                                         // under its literal name, without the extra flag the
                                         // expanded fields pass.
-                                        if (formFieldID != null && attrValue != null)
+                                        if (formFieldID != null && fromAttr != null)
                                         {
-                                            validationPatern.addField(formFieldID.Value, attrValue.Value);
+                                            validationPatern.addField(formFieldID.Value, fromAttr.Value);
                                         }
                                     }
                                 }
@@ -306,10 +306,9 @@ namespace Kalkulator1
                         XmlNode def_name = def_node.FirstChild.Attributes.GetNamedItem("name");
                         if (def_name != null && def_name.Value != "")
                         {
-                            string[] array = def_name.Value.Split('-');
                             // Only the part before the first '-' of the definition name is used,
                             // with '/' replaced by '_'. For example, "AB/1-x" gives "AB_1".
-                            def = array[0].Replace("/", "_");
+                            def = def_name.Value.Split('-')[0].Replace("/", "_");
                         }
                     }
                     XmlNode nrObwodu_node = this.save.SelectSingleNode("/save/header/nrObwodu");
@@ -391,7 +390,7 @@ namespace Kalkulator1
                         certificate = new Certificate(fileName);
                         if (!certificate.isActiveLicense())
                             continue;
-                        string[] allLicenses = fileName.Split('\\');
+                        string[] pathSegments = fileName.Split('\\');
                         bool licenseMatched = false;
                         string inn = "";
                         // A licence is listed when any one of the role letters in zORp matches, or
@@ -413,7 +412,7 @@ namespace Kalkulator1
                             }
                             // Only the last segment after '\' is matched, which is the file name.
                             // That keeps the directory path from taking part in the match.
-                            string temp = allLicenses[allLicenses.Length - 1];
+                            string temp = pathSegments[pathSegments.Length - 1];
                             if (System.Text.RegularExpressions.Regex.IsMatch(temp, inn))
                                 licenseMatched = true;
                             if (innRDA != "" && System.Text.RegularExpressions.Regex.IsMatch(temp, innRDA))
@@ -443,8 +442,7 @@ namespace Kalkulator1
                                     }
                                     if (System.Text.RegularExpressions.Regex.IsMatch(splitedSubject[i], "^OU="))
                                     {
-                                        string temp = splitedSubject[i].Replace("OU=", "");
-                                        string[] ouArray = temp.Split('-');
+                                        string[] ouArray = splitedSubject[i].Replace("OU=", "").Split('-');
                                         // The role is the third '-'-separated part of the OU
                                         // value. An OU with fewer than three parts throws here,
                                         // and the catch below blanks the user and role instead of
@@ -483,7 +481,7 @@ namespace Kalkulator1
                             }
                             // The file name is stored in the hidden "Licencja" column. It is the
                             // value the sign action has available to find the licence again.
-                            licenseRow[3] = allLicenses[allLicenses.Length - 1];
+                            licenseRow[3] = pathSegments[pathSegments.Length - 1];
                             licencesTable.Rows.Add(licenseRow);
                         }
                     }
@@ -529,7 +527,7 @@ namespace Kalkulator1
             #endregion
         }
 
-        private void dataGridView1_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
+        private void personList_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
         {
             // Only single-row additions are numbered. The new row's predecessor gets the number
             // e.RowIndex. ArgumentException, for example when there is no "Lp" column, is ignored.
@@ -547,7 +545,7 @@ namespace Kalkulator1
             }
         }
 
-        private void DataGridView1_UserAddedRow(object sender, DataGridViewRowEventArgs e)
+        private void personList_UserAddedRow(object sender, DataGridViewRowEventArgs e)
         {
             bottomPanel.Location = new Point(committeePanel.Location.X, committeePanel.Location.Y + committeePanel.Size.Height);
         }
@@ -559,8 +557,7 @@ namespace Kalkulator1
             // second page.
             if (this.currentStep >= 3 || this.currentStep == 0)
             {
-                bool flag = this.edit();
-                if (flag)
+                if (this.edit())
                 {
                     this.currentStep = 1;
                     this.buttonNext.Text = "Dalej";
@@ -589,12 +586,12 @@ namespace Kalkulator1
                 {
                     if (control is TextBox)
                     {
-                        (control as TextBox).TabIndex = tabIndex;
+                        control.TabIndex = tabIndex;
                         tabIndex++;
                     }
                     if (control is MaskedTextBox)
                     {
-                        (control as MaskedTextBox).TabIndex = tabIndex;
+                        control.TabIndex = tabIndex;
                         tabIndex++;
                     }
                 }
@@ -720,8 +717,7 @@ namespace Kalkulator1
             {
                 if (this.currentStep >= 3 || this.currentStep == 0)
                 {
-                    bool flag = this.edit();
-                    if (flag)
+                    if (this.edit())
                     {
                         this.currentStep = 1;
                         this.buttonNext.Text = "Dalej";
@@ -744,12 +740,12 @@ namespace Kalkulator1
                     {
                         if (control is TextBox)
                         {
-                            (control as TextBox).TabIndex = tabIndex;
+                            control.TabIndex = tabIndex;
                             tabIndex--;
                         }
                         if (control is MaskedTextBox)
                         {
-                            (control as MaskedTextBox).TabIndex = tabIndex;
+                            control.TabIndex = tabIndex;
                             tabIndex--;
                         }
                     }

@@ -241,8 +241,8 @@ namespace Kalkulator1
             // signProtocol_Click disabled every tab but signing; this opens the way back to edit().
             protocolForm1.Enabled = true;
             protocolForm2.Enabled = true;
-            string[] directory = savePath.Split('\\');
-            codeBarText = directory[directory.Length - 1].Replace(".xml", "");
+            string[] pathSegments = savePath.Split('\\');
+            codeBarText = pathSegments[pathSegments.Length - 1].Replace(".xml", "");
             XmlDocument signed = new XmlDocument();
             try
             {
