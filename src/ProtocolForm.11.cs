@@ -31,7 +31,7 @@ namespace Kalkulator1
                 isValid = Regex.IsMatch((sender as TextBox).Text, validation);
                 if (!isValid)
                 {
-                    errorProvider1.SetErrorWithCount((Control)(sender as TextBox), "Dozwolone tylko litery, cyfry, spacja, przecinek, kropka, dwukropek, myslnik, podłoga i nawiasy okrągłe", "ErrorType", stepControl(sender));
+                    errorProvider1.SetErrorWithCount(sender as TextBox, "Dozwolone tylko litery, cyfry, spacja, przecinek, kropka, dwukropek, myslnik, podłoga i nawiasy okrągłe", "ErrorType", stepControl(sender));
                     (sender as TextBox).ForeColor = System.Drawing.Color.Red;
                     (sender as TextBox).BackColor = SystemColors.Info;
                     // Only the format failure sets error; the empty-after-trim case marks the
@@ -40,11 +40,9 @@ namespace Kalkulator1
                 }
                 else
                 {
-                    string lastTextBox;
-                    lastTextBox = (sender as TextBox).Text.Trim(space);
-                    if (lastTextBox == "")
+                    if ((sender as TextBox).Text.Trim(space) == "")
                     {
-                        errorProvider1.SetErrorWithCount((Control)(sender as TextBox), "Pole nie moze byc puste", "ErrorType", stepControl(sender));
+                        errorProvider1.SetErrorWithCount(sender as TextBox, "Pole nie moze byc puste", "ErrorType", stepControl(sender));
                         (sender as TextBox).ForeColor = Color.Red;
                         (sender as TextBox).BackColor = SystemColors.Info;
                     }
@@ -52,7 +50,7 @@ namespace Kalkulator1
                     {
                         // Clears this field's ErrorType entry; colours are reset only if no other
                         // rule still holds an entry for the field.
-                        errorProvider1.SetErrorWithCount((Control)(sender as TextBox), "", "ErrorType", stepControl(sender));
+                        errorProvider1.SetErrorWithCount(sender as TextBox, "", "ErrorType", stepControl(sender));
                         if (!errorProvider1.hasError(sender as TextBox))
                         {
                             (sender as TextBox).ForeColor = System.Drawing.Color.Black;
@@ -66,12 +64,9 @@ namespace Kalkulator1
                 // Trimming an empty string always gives "", so this branch always marks the field
                 // as required.
                 char[] space1 = { ' ', '.', '-', '–', ':', ',', '_', '\n' };
-                string lastTextBox;
-                lastTextBox = (sender as TextBox).Text.Trim(space1);
-
-                if (lastTextBox == "")
+                if ((sender as TextBox).Text.Trim(space1) == "")
                 {
-                    errorProvider1.SetErrorWithCount((Control)(sender as TextBox), "Pole nie moze byc puste", "ErrorType", stepControl(sender));
+                    errorProvider1.SetErrorWithCount(sender as TextBox, "Pole nie moze byc puste", "ErrorType", stepControl(sender));
                     (sender as TextBox).ForeColor = Color.Red;
                     (sender as TextBox).BackColor = SystemColors.Info;
                 }
@@ -95,8 +90,7 @@ namespace Kalkulator1
                 else
                 {
                     char[] space = { ' ', '.', '-', '–', ':', ',', '_', '\n' };
-                    string lastTextBox = value.Trim(space);
-                    if (lastTextBox == "")
+                    if (value.Trim(space) == "")
                     {
                         return false;
                     }
@@ -121,13 +115,13 @@ namespace Kalkulator1
                 bool isValid = Regex.IsMatch((sender as TextBox).Text, validation);
                 if (!isValid)
                 {
-                    errorProvider1.SetErrorWithCount((Control)(sender as TextBox), "Dozwolone tylko cyfry (liczby nie ujemne)", "ErrorType", stepControl(sender));
+                    errorProvider1.SetErrorWithCount(sender as TextBox, "Dozwolone tylko cyfry (liczby nie ujemne)", "ErrorType", stepControl(sender));
                     (sender as TextBox).ForeColor = System.Drawing.Color.Red;
                     (sender as TextBox).BackColor = SystemColors.Info;
                 }
                 else
                 {
-                    errorProvider1.SetErrorWithCount((Control)(sender as TextBox), "", "ErrorType", stepControl(sender));
+                    errorProvider1.SetErrorWithCount(sender as TextBox, "", "ErrorType", stepControl(sender));
                     if (!errorProvider1.hasError(sender as TextBox))
                     {
                         (sender as TextBox).ForeColor = System.Drawing.Color.Black;
@@ -141,7 +135,7 @@ namespace Kalkulator1
             }
             else
             {
-                errorProvider1.SetErrorWithCount((Control)(sender as TextBox), "", "ErrorType", stepControl(sender));
+                errorProvider1.SetErrorWithCount(sender as TextBox, "", "ErrorType", stepControl(sender));
                 if (!errorProvider1.hasError(sender as TextBox))
                 {
                     (sender as TextBox).ForeColor = System.Drawing.Color.Black;
@@ -162,7 +156,7 @@ namespace Kalkulator1
                 bool isValid = Regex.IsMatch((sender as MaskedTextBox).Text, validation);
                 if (!isValid)
                 {
-                    errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Zły format daty", "ErrorType", stepControl(sender));
+                    errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Zły format daty", "ErrorType", stepControl(sender));
                     (sender as MaskedTextBox).ForeColor = Color.Red;
                     (sender as MaskedTextBox).BackColor = SystemColors.Info;
                     error = true;
@@ -176,7 +170,7 @@ namespace Kalkulator1
                         // an impossible day or month throws ArgumentOutOfRangeException, which is
                         // reported as an invalid date. The value itself is never used.
                         DateTime Data = new DateTime(Convert.ToInt32(spl[2]), Convert.ToInt32(spl[1]), Convert.ToInt32(spl[0]));
-                        errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "", "ErrorType", stepControl(sender));
+                        errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "", "ErrorType", stepControl(sender));
                         if (!errorProvider1.hasError(sender as MaskedTextBox))
                         {
                             (sender as MaskedTextBox).ForeColor = System.Drawing.Color.Black;
@@ -185,7 +179,7 @@ namespace Kalkulator1
                     }
                     catch (ArgumentOutOfRangeException exception)
                     {
-                        errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Nieprawidłowa data", "ErrorType", stepControl(sender));
+                        errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Nieprawidłowa data", "ErrorType", stepControl(sender));
                         (sender as MaskedTextBox).ForeColor = System.Drawing.Color.Red;
                         (sender as MaskedTextBox).BackColor = SystemColors.Info;
                         error = true;
@@ -196,7 +190,7 @@ namespace Kalkulator1
             {
                 // The empty case uses the ErrorNull key rather than ErrorType, so it is stored
                 // apart from the format error and cleared separately.
-                errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Pole wymagane", "ErrorNull", stepControl(sender));
+                errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Pole wymagane", "ErrorNull", stepControl(sender));
                 (sender as MaskedTextBox).ForeColor = Color.Red;
                 (sender as MaskedTextBox).BackColor = SystemColors.Info;
                 error = true;
@@ -214,7 +208,7 @@ namespace Kalkulator1
                 bool isValid = Regex.IsMatch((sender as MaskedTextBox).Text, validation);
                 if (!isValid)
                 {
-                    errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Zły format czasu", "ErrorType", stepControl(sender));
+                    errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Zły format czasu", "ErrorType", stepControl(sender));
                     (sender as MaskedTextBox).ForeColor = Color.Red;
                     (sender as MaskedTextBox).BackColor = SystemColors.Info;
                     error = true;
@@ -227,7 +221,7 @@ namespace Kalkulator1
                         // The date part is fixed only to give DateTime something valid; only the
                         // hour (0 to 23) and minute (0 to 59) are being checked.
                         DateTime Data = new DateTime(2014, 1, 1, Convert.ToInt32(spl[0]), Convert.ToInt32(spl[1]), 0);
-                        errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "", "ErrorType", stepControl(sender));
+                        errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "", "ErrorType", stepControl(sender));
                         if (!errorProvider1.hasError(sender as MaskedTextBox))
                         {
                             (sender as MaskedTextBox).ForeColor = System.Drawing.Color.Black;
@@ -236,7 +230,7 @@ namespace Kalkulator1
                     }
                     catch (ArgumentOutOfRangeException exception)
                     {
-                        errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Nieprawidłowy czas", "ErrorType", stepControl(sender));
+                        errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Nieprawidłowy czas", "ErrorType", stepControl(sender));
                         (sender as MaskedTextBox).ForeColor = System.Drawing.Color.Red;
                         (sender as MaskedTextBox).BackColor = SystemColors.Info;
                         error = true;
@@ -245,7 +239,7 @@ namespace Kalkulator1
             }
             else
             {
-                errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Pole wymagane", "ErrorNull", stepControl(sender));
+                errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Pole wymagane", "ErrorNull", stepControl(sender));
                 (sender as MaskedTextBox).ForeColor = Color.Red;
                 (sender as MaskedTextBox).BackColor = SystemColors.Info;
                 error = true;
@@ -261,7 +255,7 @@ namespace Kalkulator1
                 bool isValid = Regex.IsMatch((sender as MaskedTextBox).Text, validation);
                 if (!isValid)
                 {
-                    errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Zły format daty i czasu", "ErrorType", stepControl(sender));
+                    errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Zły format daty i czasu", "ErrorType", stepControl(sender));
                     (sender as MaskedTextBox).ForeColor = Color.Red;
                     (sender as MaskedTextBox).BackColor = SystemColors.Info;
                     error = true;
@@ -274,7 +268,7 @@ namespace Kalkulator1
                         // month, year, hour, minute.
                         string[] spl = (sender as MaskedTextBox).Text.Split('-', ' ', ':');
                         DateTime Data = new DateTime(Convert.ToInt32(spl[2]), Convert.ToInt32(spl[1]), Convert.ToInt32(spl[0]), Convert.ToInt32(spl[3]), Convert.ToInt32(spl[4]), 0);
-                        errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "", "ErrorType", stepControl(sender));
+                        errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "", "ErrorType", stepControl(sender));
                         if (!errorProvider1.hasError(sender as MaskedTextBox))
                         {
                             (sender as MaskedTextBox).ForeColor = System.Drawing.Color.Black;
@@ -283,7 +277,7 @@ namespace Kalkulator1
                     }
                     catch (ArgumentOutOfRangeException exception)
                     {
-                        errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Nieprawidłowa data lub czas", "ErrorType", stepControl(sender));
+                        errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Nieprawidłowa data lub czas", "ErrorType", stepControl(sender));
                         (sender as MaskedTextBox).ForeColor = System.Drawing.Color.Red;
                         (sender as MaskedTextBox).BackColor = SystemColors.Info;
                         error = true;
@@ -292,7 +286,7 @@ namespace Kalkulator1
             }
             else
             {
-                errorProvider1.SetErrorWithCount((Control)(sender as MaskedTextBox), "Pole wymagane", "ErrorNull", stepControl(sender));
+                errorProvider1.SetErrorWithCount(sender as MaskedTextBox, "Pole wymagane", "ErrorNull", stepControl(sender));
                 (sender as MaskedTextBox).ForeColor = Color.Red;
                 (sender as MaskedTextBox).BackColor = SystemColors.Info;
                 error = true;
@@ -429,7 +423,6 @@ namespace Kalkulator1
                 for (int nom = 0; nom < lastValidators.Count; nom++)
                 {
                     string lastTextBox;
-                    string typId = lastValidators[nom].getId();
                     int lastcount = lastValidators[nom].getFieldsCount();
                     List<string[]> fields = collectRuleFields(lastValidators[nom], p, false);
                     // Fields are passed in the order the validator lists them, with named
@@ -740,12 +733,12 @@ namespace Kalkulator1
                     {
                         try
                         {
-                            // Integer division: 100 / 3 gives 33, not 33.33, so naklad
-                            // "3%" with lwyb 50 yields 50 * 33 = 1650. A value of "0" or
-                            // "0%" throws DivideByZeroException, which is caught and shown
+                            // Integer division: 100 / 30 gives 3, not 3.33, so naklad
+                            // "30%" with lwyb 50 yields 50 * 3 = 150. A value of "00" or
+                            // "00%" throws DivideByZeroException, which is caught and shown
                             // here.
                             double naklad1 = 100 / Convert.ToInt32(nakladValue);
-                            double naklad1wynik = Convert.ToDouble(lwyb) * Convert.ToDouble(naklad1);
+                            double naklad1wynik = Convert.ToDouble(lwyb) * naklad1;
                             fields.Add(new string[] { lastTextBox, (naklad1wynik).ToString() });
                         }
                         catch (Exception ex)
@@ -767,7 +760,7 @@ namespace Kalkulator1
                         // caught there, so a division by zero or a format error escapes
                         // the method.
                         double naklad1 = 100 / Convert.ToInt32(nakladValue);
-                        double naklad1wynik = Convert.ToDouble(lwyb) * Convert.ToDouble(naklad1);
+                        double naklad1wynik = Convert.ToDouble(lwyb) * naklad1;
                         fields.Add(new string[] { lastTextBox, (naklad1wynik).ToString() });
                     }
                 }
@@ -780,7 +773,7 @@ namespace Kalkulator1
                     {
                         try
                         {
-                            fields.Add(new string[] { lastTextBox, nakladValue.ToString() });
+                            fields.Add(new string[] { lastTextBox, nakladValue });
                         }
                         catch (Exception ex)
                         {
