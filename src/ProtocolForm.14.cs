@@ -808,82 +808,82 @@ namespace Kalkulator1
                 // branch, and no lastValidation call follows it.
                 foreach (var item in SummationPanel.Controls)
                 {
-                    Control tmpF1 = (Control)item;
-                    if (tmpF1 is TextBox && tmpF1.Enabled == true)
+                    Control control = (Control)item;
+                    if (control is TextBox && control.Enabled == true)
                     {
-                        var value = tmpF1.Text.Trim(MyChars);
+                        var value = control.Text.Trim(MyChars);
                         //sprawdzam czy nie nullowe
                         if (value == "")
                         {
-                            try{errors["step3_" + tmpF1.Name].addHardError("ErrorNull");}
+                            try{errors["step3_" + control.Name].addHardError("ErrorNull");}
                             catch(System.Collections.Generic.KeyNotFoundException e)
                             {
-                                errors.Add("step3_" + tmpF1.Name, new validation.Errors());
-                                errors["step3_" + tmpF1.Name].addHardError("ErrorNull");
+                                errors.Add("step3_" + control.Name, new validation.Errors());
+                                errors["step3_" + control.Name].addHardError("ErrorNull");
                             }
                         }
                         else
                         {
                             try
                             {
-                                if (typeValidation[tmpF1.Name] == "text")
+                                if (typeValidation[control.Name] == "text")
                                 {
-                                    if (!text_isValid(tmpF1.Text))
+                                    if (!text_isValid(control.Text))
                                     {
-                                        try{errors["step3_" + tmpF1.Name].addHardError("ErrorType");}
+                                        try{errors["step3_" + control.Name].addHardError("ErrorType");}
                                         catch(System.Collections.Generic.KeyNotFoundException e)
                                         {
-                                            errors.Add("step3_" + tmpF1.Name, new validation.Errors());
-                                            errors["step3_" + tmpF1.Name].addHardError("ErrorType");
+                                            errors.Add("step3_" + control.Name, new validation.Errors());
+                                            errors["step3_" + control.Name].addHardError("ErrorType");
                                         }
                                     }
                                     
                                 }
-                                if (typeValidation[tmpF1.Name] == "normalText")
+                                if (typeValidation[control.Name] == "normalText")
                                 {
-                                    if (!normalText_isValid(tmpF1.Text))
+                                    if (!normalText_isValid(control.Text))
                                     {
-                                        try{errors["step3_" + tmpF1.Name].addHardError("ErrorType");}
+                                        try{errors["step3_" + control.Name].addHardError("ErrorType");}
                                         catch(System.Collections.Generic.KeyNotFoundException e)
                                         {
-                                            errors.Add("step3_" + tmpF1.Name, new validation.Errors());
-                                            errors["step3_" + tmpF1.Name].addHardError("ErrorType");
+                                            errors.Add("step3_" + control.Name, new validation.Errors());
+                                            errors["step3_" + control.Name].addHardError("ErrorType");
                                         }
                                     }
                                 }
-                                if (typeValidation[tmpF1.Name] == "dateTime")
+                                if (typeValidation[control.Name] == "dateTime")
                                 {
-                                    if (!dateTime_isValid(tmpF1.Text))
+                                    if (!dateTime_isValid(control.Text))
                                     {
-                                        try{errors["step3_" + tmpF1.Name].addHardError("ErrorType");}
+                                        try{errors["step3_" + control.Name].addHardError("ErrorType");}
                                         catch(System.Collections.Generic.KeyNotFoundException e)
                                         {
-                                            errors.Add("step3_" + tmpF1.Name, new validation.Errors());
-                                            errors["step3_" + tmpF1.Name].addHardError("ErrorType");
+                                            errors.Add("step3_" + control.Name, new validation.Errors());
+                                            errors["step3_" + control.Name].addHardError("ErrorType");
                                         }
                                     }
                                 }
-                                if (typeValidation[tmpF1.Name] == "time")
+                                if (typeValidation[control.Name] == "time")
                                 {
-                                    if (!time_isValid(tmpF1.Text))
+                                    if (!time_isValid(control.Text))
                                     {
-                                        try{errors["step3_" + tmpF1.Name].addHardError("ErrorType");}
+                                        try{errors["step3_" + control.Name].addHardError("ErrorType");}
                                         catch(System.Collections.Generic.KeyNotFoundException e)
                                         {
-                                            errors.Add("step3_" + tmpF1.Name, new validation.Errors());
-                                            errors["step3_" + tmpF1.Name].addHardError("ErrorType");
+                                            errors.Add("step3_" + control.Name, new validation.Errors());
+                                            errors["step3_" + control.Name].addHardError("ErrorType");
                                         }
                                     }
                                 }
-                                if (typeValidation[tmpF1.Name] == "date")
+                                if (typeValidation[control.Name] == "date")
                                 {
-                                    if (!date_isValid(tmpF1.Text))
+                                    if (!date_isValid(control.Text))
                                     {
-                                        try{errors["step3_" + tmpF1.Name].addHardError("ErrorType");}
+                                        try{errors["step3_" + control.Name].addHardError("ErrorType");}
                                         catch(System.Collections.Generic.KeyNotFoundException e)
                                         {
-                                            errors.Add("step3_" + tmpF1.Name, new validation.Errors());
-                                            errors["step3_" + tmpF1.Name].addHardError("ErrorType");
+                                            errors.Add("step3_" + control.Name, new validation.Errors());
+                                            errors["step3_" + control.Name].addHardError("ErrorType");
                                         }
                                     }
                                 }
@@ -906,23 +906,23 @@ namespace Kalkulator1
             // adds nothing for that key.
             foreach (var element in errors)
             {
-                string element2 = element.Value.getHardErrorXml();
-                if (element2 != "")
+                string codesXml = element.Value.getHardErrorXml();
+                if (codesXml != "")
                 {
                     // The key is used as the element name as it stands, so control names must be
                     // valid XML names. Example: key "step1_Name" with error XML X gives
                     // "<step1_Name>X</step1_Name>".
-                    hardError = hardError + "<" + element.Key + ">" + element2 + "</" + element.Key + ">";
+                    hardError = hardError + "<" + element.Key + ">" + codesXml + "</" + element.Key + ">";
                 }   
-                element2 = element.Value.getHardWarningXml();
-                if (element2 != "")
+                codesXml = element.Value.getHardWarningXml();
+                if (codesXml != "")
                 {
-                    hardWarning = hardWarning + "<" + element.Key + ">" + element2 + "</" + element.Key + ">";
+                    hardWarning = hardWarning + "<" + element.Key + ">" + codesXml + "</" + element.Key + ">";
                 }   
-                element2 = element.Value.getSoftErrorXml();
-                if (element2 != "")
+                codesXml = element.Value.getSoftErrorXml();
+                if (codesXml != "")
                 {
-                    softError = softError + "<" + element.Key + ">" + element2 + "</" + element.Key + ">";
+                    softError = softError + "<" + element.Key + ">" + codesXml + "</" + element.Key + ">";
                 }   
             }
 
