@@ -65,8 +65,7 @@ namespace Kalkulator1
                             // here.
                             string[] definition_s = definition1.Value.Split('-');
                             electionName = definition_s[0].Replace("/", "_");
-                            string[] ss = definition_s[1].Split(' ');
-                            typ = ss[0].Replace(".xml", "");
+                            typ = definition_s[1].Split(' ')[0].Replace(".xml", "");
                         }
 
                     }
@@ -86,15 +85,14 @@ namespace Kalkulator1
                     }
                 }
                 //nr okregu
-                XmlNode typDzielnicy1 = save.SelectSingleNode("/save/header/nrOkregu");
-                if (typDzielnicy1 != null)
+                XmlNode nrOkregu1 = save.SelectSingleNode("/save/header/nrOkregu");
+                if (nrOkregu1 != null)
                 {
-                    if (typDzielnicy1.InnerText != "")
+                    if (nrOkregu1.InnerText != "")
                     {
                         // Only the first space-separated token of the district number is kept, so
                         // any trailing text does not end up in file names.
-                        string[] p = typDzielnicy1.InnerText.Split(' ');
-                        nrOkregu = p[0];
+                        nrOkregu = nrOkregu1.InnerText.Split(' ')[0];
                     }
 
 
@@ -245,18 +243,17 @@ namespace Kalkulator1
                                 }
 
                                 string nazwa = "";
-                                XmlNodeList jns4 = header.SelectNodes("/akcja_wyborcza/jns/*");
                                 // The organ name is looked up in the campaign header under the jns
                                 // node and is used by the RDA branches below. If nothing matches,
                                 // or the header file is missing and the document empty, it stays
                                 // empty, so neither 1465 branch that checks the name is taken. A
                                 // missing "nr", "kod" or "inst_jns" attribute throws
                                 // NullReferenceException.
-                                foreach (XmlNode jnsNode in jns4)
+                                foreach (XmlNode obwNode in header.SelectNodes("/akcja_wyborcza/jns/*"))
                                 {
-                                    if (jnsNode.Attributes["nr"].InnerText == instKod)
+                                    if (obwNode.Attributes["nr"].InnerText == instKod)
                                     {
-                                        foreach (XmlNode m in jnsNode)
+                                        foreach (XmlNode m in obwNode)
                                         {
                                             if (m.Attributes["kod"].InnerText == typ)
                                             {

@@ -66,11 +66,11 @@ namespace Kalkulator1
                             // jeżeli tak to zapisywany jest plik pod oddzielną nazwą
 
                             string importJns = "";
-                            string importGmJns = "";
+                            string importElectionName = "";
                             string importNrObwodu = "";
-                            string importOkrKom = "";
+                            string importTypKomisji = "";
                             string extraNrOkregu = "";
-                            string extaTypKomisji = "";
+                            string importInstJns = "";
                             XmlDocument xdImport = new XmlDocument();
                             // Anything that is not XML throws here. The outer catch turns that
                             // into "Importowany plik jest nieprawidłowy".
@@ -79,7 +79,7 @@ namespace Kalkulator1
                             // this form's instJNS below.
                             XmlNode node1 = xdImport.SelectSingleNode("/save/header/instJNS");
                             if (node1 != null)
-                            { if (node1.InnerText != "") { extaTypKomisji = node1.InnerText; } }
+                            { if (node1.InnerText != "") { importInstJns = node1.InnerText; } }
                             
 
                             XmlNode node = xdImport.SelectSingleNode("/save/header/jns_kod");
@@ -101,15 +101,14 @@ namespace Kalkulator1
                                     {
                                         if (v.Value != "")
                                         {
-                                            // The name attribute is read as "<gm>-<okr> <rest>",
-                                            // for example "12/34-5 abc", which gives importGmJns
-                                            // "12_34" and importOkrKom "5". If there is no '-',
+                                            // The name attribute is read as "<election>-<type> <rest>",
+                                            // for example "AB/1-RDA abc", which gives importElectionName
+                                            // "AB_1" and importTypKomisji "RDA". If there is no '-',
                                             // s[1] throws and the outer catch reports an invalid
                                             // file.
                                             string[] s = v.Value.Split('-');
-                                            importGmJns = s[0].Replace("/", "_");
-                                            string[] s3 = s[1].Split(' ');
-                                            importOkrKom = s3[0];
+                                            importElectionName = s[0].Replace("/", "_");
+                                            importTypKomisji = s[1].Split(' ')[0];
                                         }
                                     }
                                 }
@@ -132,8 +131,8 @@ namespace Kalkulator1
                                 }
                             }
 
-                            bool jeden = false;
-                            // OU is split the same way. Part 0 is compared with the file's gm code
+                            bool licenceMatches = false;
+                            // OU is split the same way. Part 0 is compared with the file's election name
                             // after the same "/" to "_" swap, part 1 numerically with jns_kod,
                             // part 2 is the licence kind, and part 3 is a circuit number.
                             string[] split = OU.Split('-');
@@ -141,16 +140,16 @@ namespace Kalkulator1
 
                             // Convert.ToInt32 throws on an empty or non-numeric jns_kod or OU
                             // part. That ends up in the outer catch, not in the licence message.
-                            if (split[0].Replace("/", "_") == importGmJns && Convert.ToInt32(split[1]) == Convert.ToInt32(importJns))
+                            if (split[0].Replace("/", "_") == importElectionName && Convert.ToInt32(split[1]) == Convert.ToInt32(importJns))
                             {
                                 //Stare licencje dla komisji stałych
                                 if (split[2] == "O" || split[2] == "A")
                                 {
                                     // Licence kinds "O" and "A" accept any circuit number once gm
                                     // and jns match. "P" and "Z" also need the file's nrObwodu to
-                                    // equal split[3]. Any other kind leaves jeden false and the
+                                    // equal split[3]. Any other kind leaves licenceMatches false and the
                                     // file is rejected.
-                                    jeden = true;
+                                    licenceMatches = true;
                                 }
                                 //Nowe licencje dla komisji stałych
                                 else 
@@ -159,10 +158,10 @@ namespace Kalkulator1
                                      if (split[2] == "P" || split[2] == "Z")
                                             {
                                                 if (split[3] == importNrObwodu)
-                                                { jeden = true; }
+                                                { licenceMatches = true; }
                                                 else
                                                 {
-                                                    jeden = false;
+                                                    licenceMatches = false;
                                                 }
                                             }
 
@@ -173,7 +172,7 @@ namespace Kalkulator1
 
 
 
-                            if (jeden)
+                            if (licenceMatches)
                             {
                                 XmlDocument xd2 = new XmlDocument();
                                 // The header is read again from the file on disk here, not from
@@ -207,7 +206,7 @@ namespace Kalkulator1
                                                     string[] s = v.Value.Split('-');
                                                     // typKomisji keeps the whole text after the first
                                                     // '-', including anything after a space.
-                                                    // importOkrKom stops at the first space, so the two
+                                                    // importTypKomisji stops at the first space, so the two
                                                     // match only when that part has no space.
                                                     typKomisji = s[1];
                                                 }
@@ -220,7 +219,7 @@ namespace Kalkulator1
                                 // file is for another protocol. It is then stored as a new save,
                                 // and the open protocol is left as it is. An empty instJNS in the
                                 // file makes Convert.ToInt32 throw, which goes to the outer catch.
-                                if (importNrObwodu != nrObwoduExtra || importOkrKom != typKomisji || Convert.ToInt32(extaTypKomisji) != Convert.ToInt32(instJNS))
+                                if (importNrObwodu != nrObwoduExtra || importTypKomisji != typKomisji || Convert.ToInt32(importInstJns) != Convert.ToInt32(instJNS))
                                 {
 
 
@@ -228,7 +227,7 @@ namespace Kalkulator1
                                     // check below rejects it if it contains characters that are
                                     // not allowed in a file name, such as path separators, so it
                                     // cannot point outside the saves folder.
-                                    string importFileName = importGmJns + "-" + importJns + "-" + importNrObwodu + "-" + importOkrKom + "-" + extaTypKomisji + '-' + extraNrOkregu;
+                                    string importFileName = importElectionName + "-" + importJns + "-" + importNrObwodu + "-" + importTypKomisji + "-" + importInstJns + '-' + extraNrOkregu;
                                     if (importFileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                                     {
                                         throw new ArgumentException("Nieprawidłowa nazwa pliku protokołu.");
@@ -253,7 +252,7 @@ namespace Kalkulator1
                                         sw.Write(output);
                                         sw.Close();
 
-                                        if (MessageBox.Show("Zaimportowany plik dotyczy innego protokołu (" + importGmJns + "-" + importJns + "-" + importNrObwodu + "-" + importOkrKom + "-" + extaTypKomisji + '-' + extraNrOkregu + "). Chcesz przejsc do listy protokołów, aby otworzyć zaimportowany plik?", "Uwaga", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                                        if (MessageBox.Show("Zaimportowany plik dotyczy innego protokołu (" + importElectionName + "-" + importJns + "-" + importNrObwodu + "-" + importTypKomisji + "-" + importInstJns + '-' + extraNrOkregu + "). Chcesz przejsc do listy protokołów, aby otworzyć zaimportowany plik?", "Uwaga", MessageBoxButtons.YesNo) == DialogResult.Yes)
                                         {
                                             // Closing this form takes the user back to the
                                             // protocol list, where the new save can be opened.
@@ -272,14 +271,11 @@ namespace Kalkulator1
                                 // Aktualny protokól jest ten sam. Wczytujemy go do okna protokołu
                                 else
                                 {
-                                    string name = path + "\\saves\\" + importGmJns + "-" + importJns + "-" + importNrObwodu + "-" + importOkrKom + "-" + extaTypKomisji + '-' + extraNrOkregu;
                                     // Same protocol: the imported text replaces the current save
                                     // file and is then loaded into save.
-                                    string copy = savePath;
-                                    StreamWriter sw = new StreamWriter(copy, false);
+                                    StreamWriter sw = new StreamWriter(savePath, false);
                                     sw.Write(output);
                                     sw.Close();
-                                    savePath = copy;
                                     
                                     try
                                     {
@@ -298,8 +294,7 @@ namespace Kalkulator1
                                     // one is rebuilt. With 2 Form2panel is also cleared. With 3
                                     // the summation panel is also cleared. Any other value also
                                     // empties the committee person list.
-                                    int extraReset = -1;
-                                   extraReset = isSave();
+                                    int extraReset = isSave();
 
                                  
 
@@ -344,8 +339,7 @@ namespace Kalkulator1
                                                 SummationPanel.Controls.Clear();
                                                 if (extraReset != 3)
                                                 {
-                                                    DataTable t = new DataTable();
-                                                    personList.DataSource = t;
+                                                    personList.DataSource = new DataTable();
                                                     personList.Columns.Clear();
                                                     if (personList.Columns["remove"] != null)
                                                     {
@@ -559,8 +553,7 @@ namespace Kalkulator1
                                 xmlmd5 += xdMd5b.OuterXml;
                             }
 
-                            ClassMd5 thisClass = new ClassMd5();
-                            md5 = thisClass.CreateMD5Hash(xmlmd5);
+                            md5 = new ClassMd5().CreateMD5Hash(xmlmd5);
 
                         }
 
@@ -702,8 +695,7 @@ namespace Kalkulator1
                                 raportPanel.Visible = false;
                                 if (extraReset != 3)
                                 {
-                                    DataTable t = new DataTable();
-                                    personList.DataSource = t;
+                                    personList.DataSource = new DataTable();
                                     personList.Columns.Clear();
                                     if (personList.Columns["remove"] != null)
                                     {
@@ -781,8 +773,8 @@ namespace Kalkulator1
                     XmlNode list = p.Attributes.GetNamedItem("lista");
                     XmlNode tempNodeSex = p.Attributes.GetNamedItem("plec");
                     XmlNode tempNodeStatus = p.Attributes.GetNamedItem("status");
-                    XmlNode Name = p.Attributes.GetNamedItem("imie");
-                    XmlNode name2 = p.Attributes.GetNamedItem("imie2");
+                    XmlNode firstName = p.Attributes.GetNamedItem("imie");
+                    XmlNode firstName2 = p.Attributes.GetNamedItem("imie2");
                     XmlNode id = p.Attributes.GetNamedItem("idCandidate");
                     XmlNode lastName = p.Attributes.GetNamedItem("nazwisko");
                     XmlNode date = p.Attributes.GetNamedItem("data");
@@ -831,15 +823,15 @@ namespace Kalkulator1
                         tNsex = tempNodeSex.Value;
                     }
                     string imi = "";
-                    if (Name != null)
+                    if (firstName != null)
                     {
-                        imi = Name.Value;
+                        imi = firstName.Value;
                     }
                     string imi2 = "";
 
-                    if (name2 != null)
+                    if (firstName2 != null)
                     {
-                        imi2 = name2.Value;
+                        imi2 = firstName2.Value;
                     }
                     string na = "";
                     if (lastName != null)
